@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class ItemScene : ScreenObject {
+	public ItemScene() : base() {}
+
+	public string SceneName {
+		get {
+			return "ITEMSCENE_" + name;
+		}
+	}
+}

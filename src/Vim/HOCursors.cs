@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class HOBrush : HOToolCursor
+{
+
+}
+public class HOFlashlight : HOToolCursor
+{
+}
