@@ -167,7 +167,7 @@ public class IngameDebug : MonoBehaviour {
                     GameMaster.Instance.DBG_ChapterLoad(chapterJumpIndex);
                 }
             },
-            type: HudMessage.MessageType.OKCANCEL);
+            messageType: HudMessage.MessageType.OKCANCEL);
         dbgState = debugMenuState.Main;
         CloseDebug();
     }
@@ -236,7 +236,7 @@ public class IngameDebug : MonoBehaviour {
 							UnityEngine.Debug.Log("Reset location!");
 							GameMaster.Instance.DBG_ResetLocation();
 						}
-					}, type: HudMessage.MessageType.OKCANCEL);
+					}, messageType: HudMessage.MessageType.OKCANCEL);
 				CloseDebug();
 			}
 			if(GUILayout.Button("Reset game")) {
@@ -246,7 +246,7 @@ public class IngameDebug : MonoBehaviour {
 							UnityEngine.Debug.Log("Reset game!");
 							GameMaster.Instance.DBG_ResetGame();
 						}
-					}, type: HudMessage.MessageType.OKCANCEL);
+					}, messageType: HudMessage.MessageType.OKCANCEL);
 				CloseDebug();
 			}
             if (GUILayout.Button("Chapter jump"))
@@ -262,7 +262,7 @@ public class IngameDebug : MonoBehaviour {
 							GameMaster.Instance.UpdateInventory(false);
 							GameMaster.Instance.ClearHeldItem(false);
 						}
-					}, type: HudMessage.MessageType.OKCANCEL);
+					}, messageType: HudMessage.MessageType.OKCANCEL);
                 CloseDebug();
 			}
 			if(GUILayout.Button("Add item")) {

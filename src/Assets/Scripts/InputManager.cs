@@ -2,6 +2,8 @@ using UnityEngine;
 
 public class InputManager : MonoBehaviour
 {
+    public enum MouseButtons { NONE = -1, LEFT = 0, RIGHT = 1 }
+
     public delegate void MouseEventHandler(float x, float y, int button);
 
     public event MouseEventHandler MouseMove;

@@ -328,7 +328,7 @@ public class ScreenMaster : MonoBehaviour
                 continue;
 
             // First check cursors
-            if (obj.CursorType == CursorTypes.Generic)
+            if (obj.CursorType == MouseCursor.MouseCursorType.Generic)
             {
                 Debug.LogWarning("Object " + obj.FullName + " uses generic mouse cursor!", obj);
             }

@@ -10,6 +10,7 @@ using System.Collections.Generic;
 */
 public class PickedItemAnimation : ScreenObject {
 	public delegate void Callback(PickedItemAnimation ani);
+	public enum OverlayType { Book = 2, Clue = 3 }
 
 	protected enum AniState { Inactive, Waiting, ToCenter, InCenter, ToTarget, InTheEnd }
 

@@ -4,8 +4,6 @@ using System.Linq;
 using System.IO;
 using System.Text.RegularExpressions;
 using System;
-using Wobbrock.Utils;
-using Wobbrock.Extensions;
 
 namespace PSDImport
 {
@@ -1223,7 +1221,7 @@ namespace PSDImport
 						compressedData.ReadByte();
 						compressedData.ReadByte();
 						var inf = new System.IO.Compression.DeflateStream(compressedData, System.IO.Compression.CompressionMode.Decompress);
-						var size = inf.Read(ImageData, 0, totalBytes);
+						var size = inf.ReadAtLeast(ImageData, totalBytes, false);
 						if (size != totalBytes)
 						{
 							Debug.LogError("Wrong data decompression.");

@@ -42,8 +42,8 @@ public class PuzzleBase : ScreenObject {
 
     public virtual void Win() {
         if (PuzzleFinishedSound2 != null) {
-            SoundManager.PlaySoundBatch(PuzzleFinishedSound,
-                                        PuzzleFinishedSound2);
+            SoundManager.PlaySoundBatch(new AudioClip[] { PuzzleFinishedSound,
+                                        PuzzleFinishedSound2 });
         }
         else {
             SoundManager.PlaySound(PuzzleFinishedSound);

@@ -81,7 +81,7 @@ namespace GameCommands
                     // select one of the model's emotions
                     type = controlType.SetEmotion;
                     MessageID = words[1];
-                    if (!HopGame.AnimatedCharacter.IsValidEmotion(MessageID))
+                    if (!AnimatedCharacter.IsValidEmotion(MessageID))
                     {
                         Debug.LogError("Invalid emotion " + MessageID);
                     }

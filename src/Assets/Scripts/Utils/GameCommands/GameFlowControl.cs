@@ -26,10 +26,10 @@ namespace GameCommands
             switch (type)
             {
                 case ctype.FinishDemo:
-                    HopGame.GameMaster.FinishDemo();
+                    GameMaster.FinishDemo();
                     break;
                 case ctype.FinishGame:
-                    HopGame.GameMaster.FinishGame();
+                    GameMaster.FinishGame();
                     break;
             }
             return true;

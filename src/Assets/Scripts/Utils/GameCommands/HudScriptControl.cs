@@ -1,5 +1,4 @@
 using UnityEngine;
-using HopGame;
 using GameCommands;
 
 namespace GameCommands
@@ -31,25 +30,25 @@ namespace GameCommands
             switch (_type)
             {
                 case ActionType.PlayJournal:
-                    HopGame.GameMaster.Instance.BookButton.PlayOnce();
+                    GameMaster.Instance.BookButton.PlayOnce();
                     break;
                 case ActionType.EmptyHand:
-                    HopGame.GameMaster.Instance.ClearHeldItem(false);
+                    GameMaster.Instance.ClearHeldItem(false);
                     break;
                 case ActionType.HideHud:
-                    HopGame.GameMaster.Instance.AdventureHUD.HudVisible = false;
+                    GameMaster.Instance.AdventureHUD.HudVisible = false;
                     break;
                 case ActionType.ShowHud:
-                    HopGame.GameMaster.Instance.AdventureHUD.HudVisible = true;
+                    GameMaster.Instance.AdventureHUD.HudVisible = true;
                     break;
                 case ActionType.ShowFrame:
-                    HopGame.GameMaster.Instance.ZoomFrameHUD.IsEnabled = true;
+                    GameMaster.Instance.ZoomFrameHUD.IsEnabled = true;
                     break;
                 case ActionType.HideFrame:
-                    HopGame.GameMaster.Instance.ZoomFrameHUD.IsEnabled = false;
+                    GameMaster.Instance.ZoomFrameHUD.IsEnabled = false;
                     break;
                 case ActionType.ShowDetectiveCase:
-                    HopGame.GameMaster.Instance.AdventureHUD.DetectiveCaseHidden = false;
+                    GameMaster.Instance.AdventureHUD.DetectiveCaseHidden = false;
                     break;
                 default:
                     break;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using HopGame;
 using GameCommands;
 
 namespace GameCommands
@@ -31,22 +30,22 @@ namespace GameCommands
             switch (_type)
             {
                 case ActionType.Lock:
-                    HopGame.GameMaster.LockMapLocation(target);
+                    GameMaster.LockMapLocation(target);
                     break;
                 case ActionType.Unlock:
-                    HopGame.GameMaster.UnLockMapLocation(target);
+                    GameMaster.UnLockMapLocation(target);
                     break;
                 case ActionType.LockMap:
-                    HopGame.GameMaster.LockMapBlock(target);
+                    GameMaster.LockMapBlock(target);
                     break;
                 case ActionType.UnlockMap:
-                    HopGame.GameMaster.UnLockMapBlock(target);
+                    GameMaster.UnLockMapBlock(target);
                     break;
                 case ActionType.LockAll:
-                    HopGame.GameMaster.FastTravelLocked = true;
+                    GameMaster.FastTravelLocked = true;
                     break;
                 case ActionType.UnlockAll:
-                    HopGame.GameMaster.FastTravelLocked = false;
+                    GameMaster.FastTravelLocked = false;
                     break;
                 default:
                     break;

@@ -19,18 +19,18 @@ namespace GameCommands
         {
             if (Value)
             {
-                HopGame.GameMaster.CloseZoom();
+                GameMaster.CloseZoom();
                 Zoom.Open();
             }
             else
             {
                 if (Delayed)
                 {
-                    HopGame.GameMaster.DelayedCloseZoom();
+                    GameMaster.DelayedCloseZoom();
                 }
                 else
                 {
-                    HopGame.GameMaster.CloseZoom();
+                    GameMaster.CloseZoom();
                 }
             }
 			return true;

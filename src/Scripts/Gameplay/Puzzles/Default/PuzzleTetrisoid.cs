@@ -161,7 +161,7 @@ public class PuzzleTetrisoid : PuzzleBase
     protected void ReturnActivePiece(PuzzleTetrisoidPiece piece)
     {
         piece.MoveToStart();
-        piece = null;
+        ActivePiece = null;
 
         foreach (PuzzleTetrisoidPiece p in Pieces)
         {

@@ -31,7 +31,7 @@ namespace GameCommands
                 EventName = words[2];
 
                 Params = new string[words.Length - 3];
-                for (int i = 1; i < Params.Length; i++)
+                for (int i = 0; i < Params.Length; i++)
                 {
                     Params[i] = words[3 + i];
                 }
@@ -42,7 +42,7 @@ namespace GameCommands
                 EventName = words[0];
 
                 Params = new string[words.Length - 1];
-                for (int i = 1; i < Params.Length; i++)
+                for (int i = 0; i < Params.Length; i++)
                 {
                     Params[i] = words[1 + i];
                 }

@@ -287,7 +287,7 @@ public class NPC : ScreenObject
 
 		if (CustomScript.HasEvent("OnIdleCheck", false))
 		{
-            CustomScript.FireQuery("OnIdleCheck", null, (CodeClass obj, object val) => 
+            CustomScript.FireQuery("OnIdleCheck", (object[])null, (CodeClass obj, object val) => 
 			                       {
 				string s = val as string;
 				if(s == "true")

@@ -1,0 +1,262 @@
+// The GameMaster prefab as Unity would load it (Resources "GameMaster", GameMaster.cs Instance): the
+// GameMaster with its IngameDebug and InputManager, the camera rig and the HUD objects whose fields and
+// lookups the game's code dereferences, named as the code looks them up. Only objects the code reaches.
+using UnityEngine;
+using static Builders;
+
+public static class GamePrefabs
+{
+    public const float Width = 1706, Height = 960;
+
+    /// <summary>Builds the "GameMaster" prefab (call it from the prefab builder the host registers).</summary>
+    public static GameObject BuildGameMaster()
+    {
+        GameObject root = Node("GameMaster", null);
+        GameMaster gm = root.AddComponent<GameMaster>();
+        root.AddComponent<IngameDebug>();
+        // GameMaster.Awake hooks InputManager.Instance, which finds this one: it lives as long as the GameMaster.
+        root.AddComponent<InputManager>();
+
+        BuildCamera(root.transform);
+        Node("MouseCursor", root.transform).AddComponent<MouseCursor>();
+
+        // Objects whose Awake/Start moves them one level up (transform.parent = transform.parent.parent) sit in "HUD".
+        Transform hud = Node("HUD", root.transform).transform;
+        gm.AdventureHUD = BuildAdventureHUD(hud, out gm.InventoryHUD);
+        gm.ZoomFrameHUD = BuildZoomFrame(hud);
+        BuildHudMessage(hud);
+        BuildBlackbar(hud);
+        BuildTasksHUD(hud);
+        BuildTutorialWindow(hud);
+        BuildOptionsDialogue(hud);
+        BuildPauseDialogue(hud);
+        BuildHelpPage(hud);
+        BuildDiaryPage(hud);
+        BuildPickedItemAnimation(hud);
+        BuildHintEffect(hud);
+
+        Serialize(root.transform);
+        // The GUI windows GameMaster.GUIWinActive names take clicks while one of them is open.
+        foreach (ScreenObject dlg in root.GetComponentsInChildren<ScreenObject>(true))
+        {
+            if (dlg is PauseDialogue || dlg is HelpPage || dlg is HudMessage || dlg is OptionsDialogue) SetPriority(dlg, 10);
+        }
+        return root;
+    }
+
+    /// <summary>SceneCamera with its GUI, location and zoom cameras (orthographic, half the screen height,
+    /// centred as SceneCamera.ReturnSceneCamera puts them) and the zoom backdrop sprite with its AlphaFader.</summary>
+    static void BuildCamera(Transform parent)
+    {
+        SceneCamera sc = AddObject<SceneCamera>("SceneCamera", parent);
+        sc.GUICamera = MakeCamera("GUICamera", sc.transform);
+        sc.LocationCamera = MakeCamera("LocationCamera", sc.transform);
+        sc.ZoomCamera = MakeCamera("ZoomCamera", sc.transform);
+        sc.ZoomCamera.enabled = false;
+        sc.ZoomBackground = AddSprite("ZoomBackground", sc.transform, 0, Height, Width, Height, false, 50);
+        sc.ZoomBackground.gameObject.AddComponent<AlphaFader>();
+    }
+
+    static Camera MakeCamera(string name, Transform parent)
+    {
+        Camera cam = Node(name, parent, Width / 2, Height / 2, -500).AddComponent<Camera>();
+        cam.orthographicSize = Height / 2;
+        return cam;
+    }
+
+    /// <summary>AdventureHUD (AdventureHUD.cs fields) with the HUD bar: hint gauge, menu/guide/puzzle-reset/
+    /// item-scene-close buttons, HUD lock toggle, clue and book buttons and the inventory bar.</summary>
+    static AdventureHUD BuildAdventureHUD(Transform parent, out InventoryHUD inventory)
+    {
+        AdventureHUD a = AddObject<AdventureHUD>("AdventureHUD", parent);
+        Transform t = a.transform;
+        a.HUDHolder = Node("HUDHolder", t);
+        Transform bar = a.HUDHolder.transform;
+        a.HudDetector = AddSprite("HudDetector", bar, 0, 130, Width, 130, false, 5);
+        a.DetectiveCase = AddSprite("DetectiveCase", bar, 1500, 130, 100, 100, false, -1);
+        a.MenuButton = AddButton("MenuButton", bar, 1580, 125, 110, 35, -2);
+        a.GuideButton = AddButton("GuideButton", bar, 1580, 85, 110, 35, -2);
+        a.PuzzleReset = AddButton("PuzzleReset", bar, 1580, 45, 110, 35, -2);
+        a.ItemSceneClose = AddButton("ItemSceneClose", t, 1600, 940, 90, 40, -5);
+        a.HudLocker = AddToggle("HudLocker", bar, 1660, 175, 30, 30, -2);
+
+        HintButton hint = AddObject<HintButton>("Hint", bar, 20, 120, -2);
+        foreach (string s in new string[] { "hint", "skip", "light_red", "light_green" })
+        {
+            AddSprite(s, hint.transform, 20, 120, 110, 110, s == "hint" || s == "skip", -2);
+        }
+        hint.Arrow = Node("Arrow", hint.transform, 75, 65, -3);
+        a.Hint = hint;
+
+        ClueButton clue = AddObject<ClueButton>("ClueButton", bar, 140, 120, -2);
+        AddAnimated("cluesprite", clue.transform, 140, 120, 90, 90, true);
+        AddAnimated("clueactive", clue.transform, 140, 120, 90, 90, true);
+        AddSpriteObject<ScreenObject>("Effect", clue.transform, 140, 120, 90, 90, false, -2.5f);
+        for (int i = 0; i < 10; i++)
+        {
+            AddSprite(i.ToString(), clue.transform, 200, 120, 25, 25, false, -3);
+        }
+
+        BookButton book = AddObject<BookButton>("BookButton", bar, 240, 120, -2);
+        AddAnimated("booksprite", book.transform, 240, 120, 90, 90, true);
+
+        inventory = BuildInventory(bar);
+
+        a.PostSceneBlack = AddSprite("PostSceneBlack", t, 0, Height, Width, Height, false, -90).gameObject.AddComponent<AlphaFader>();
+
+        ChapterText chapter = AddSpriteObject<ChapterText>("ChapterText", t, 453, 600, 800, 120, true, -20);
+        chapter.TextObject = AddText("text", chapter.transform, 853, 540, -21);
+        a.ChapterText = chapter;
+        return a;
+    }
+
+    /// <summary>An AnimatedSprite sub-object (ClueButton/BookButton look theirs up by name) with one frame sprite.</summary>
+    static AnimatedSprite AddAnimated(string name, Transform parent, float x, float y, float w, float h, bool clickable)
+    {
+        return AddSpriteObject<AnimatedSprite>(name, parent, x, y, w, h, clickable, -2);
+    }
+
+    /// <summary>InventoryHUD: seven InventorySlots (MoveInventoryRight counts seven), arrows, header and help text.</summary>
+    static InventoryHUD BuildInventory(Transform parent)
+    {
+        InventoryHUD inv = AddObject<InventoryHUD>("InventoryHUD", parent);
+        Transform t = inv.transform;
+        inv.Slots = new InventorySlot[7];
+        for (int i = 0; i < 7; i++)
+        {
+            float x = 420 + i * 140;
+            InventorySlot slot = AddObject<InventorySlot>("Slot" + (i + 1), t, x, 120, -2);
+            AddSprite("ItemSprite", slot.transform, x, 120, 110, 110, false, -2);
+            AddSprite("SlotIcon", slot.transform, x, 120, 110, 110, false, -2.2f);
+            AddText("SlotText", slot.transform, x + 55, 140, -3);
+            inv.Slots[i] = slot;
+        }
+        inv.LeftMove = AddButton("LeftMove", t, 350, 100, 50, 70, -2);
+        inv.RightMove = AddButton("RightMove", t, 1400, 100, 50, 70, -2);
+        inv.Header = AddText("Header", t, 420, 160, -2);
+        inv.HelpText = AddText("HelpText", t, 420, 80, -2);
+        return inv;
+    }
+
+    /// <summary>ZoomFrame with its ZoomArea and ZoomBackground sprites.</summary>
+    static ZoomFrame BuildZoomFrame(Transform parent)
+    {
+        ZoomFrame z = AddObject<ZoomFrame>("ZoomFrame", parent, 0, 0, -30);
+        z.ZoomBackground = AddSprite("FrameBackground", z.transform, 0, Height, Width, Height, false, -29);
+        z.ZoomArea = AddSprite("ZoomArea", z.transform, 353, 800, 1000, 640, false, -30);
+        return z;
+    }
+
+    /// <summary>HudMessage: buttonok/buttoncancel and the direct children header_area/message_area.</summary>
+    static void BuildHudMessage(Transform parent)
+    {
+        HudMessage m = AddSpriteObject<HudMessage>("HudMessage", parent, 553, 680, 600, 400, false, -60);
+        AddText("header_area", m.transform, 853, 650, -61);
+        AddText("message_area", m.transform, 853, 560, -61);
+        AddButton("buttonok", m.transform, 633, 360, 160, 50, -62).LocalizedTextID = "GUI_OK";
+        AddButton("buttoncancel", m.transform, 913, 360, 160, 50, -62).LocalizedTextID = "GUI_CANCEL";
+    }
+
+    /// <summary>Blackbar (subtitles) with its TextSprite and BackgroundSprite.</summary>
+    static void BuildBlackbar(Transform parent)
+    {
+        Blackbar b = AddObject<Blackbar>("Blackbar", parent, 0, 260, -40);
+        b.BackgroundSprite = AddSprite("BlackbarBackground", b.transform, 0, 260, Width, 100, false, -40);
+        b.TextSprite = AddText("BlackbarText", b.transform, 853, 220, -41);
+    }
+
+    /// <summary>TasksHUD: its ScreenText sits on the same object.</summary>
+    static void BuildTasksHUD(Transform parent)
+    {
+        TasksHUD tasks = AddObject<TasksHUD>("TasksHUD", parent, 1300, 900, -35);
+        AddText(tasks.gameObject.AddComponent<ScreenText>());
+    }
+
+    /// <summary>TutorialWindow: child message_area, buttons close_button and buttonskip.</summary>
+    static void BuildTutorialWindow(Transform parent)
+    {
+        TutorialWindow w = AddSpriteObject<TutorialWindow>("TutorialWindow", parent, 600, 700, 500, 300, true, -45);
+        AddText("message_area", w.transform, 850, 650, -46);
+        AddButton("close_button", w.transform, 1040, 700, 60, 40, -47);
+        AddButton("buttonskip", w.transform, 620, 450, 160, 40, -47).LocalizedTextID = "GUI_SKIP";
+    }
+
+    /// <summary>OptionsDialogue: close_button, buttonok, sliders slider/slider2, buttondifficulty, toggle1..3.
+    /// Public: the main menu holds one as well.</summary>
+    public static OptionsDialogue BuildOptionsDialogue(Transform parent)
+    {
+        OptionsDialogue o = AddSpriteObject<OptionsDialogue>("OptionsDialogue", parent, 453, 800, 800, 640, false, -50);
+        Transform t = o.transform;
+        AddButton("close_button", t, 1190, 795, 50, 50, -51);
+        AddButton("buttonok", t, 773, 250, 160, 50, -51).LocalizedTextID = "GUI_OK";
+        AddSlider("slider", t, 653, 700, -51);
+        AddSlider("slider2", t, 653, 620, -51);
+        AddButton("buttondifficulty", t, 673, 540, 360, 50, -51);
+        AddToggle("toggle1", t, 653, 450, 40, 40, -51);
+        AddToggle("toggle2", t, 653, 390, 40, 40, -51);
+        AddToggle("toggle3", t, 653, 330, 40, 40, -51);
+        return o;
+    }
+
+    /// <summary>PauseDialogue: button1..4 and close_button.</summary>
+    static void BuildPauseDialogue(Transform parent)
+    {
+        PauseDialogue p = AddSpriteObject<PauseDialogue>("PauseDialogue", parent, 603, 800, 500, 600, false, -50);
+        string[] ids = { "INGAME_Resume", "INGAME_Options", "INGAME_Extras", "INGAME_QUIT" };
+        for (int i = 0; i < 4; i++)
+        {
+            AddButton("button" + (i + 1), p.transform, 713, 700 - i * 100, 280, 60, -51).LocalizedTextID = ids[i];
+        }
+        AddButton("close_button", p.transform, 1040, 795, 50, 50, -51);
+    }
+
+    /// <summary>HelpPage: close_button.</summary>
+    static void BuildHelpPage(Transform parent)
+    {
+        HelpPage h = AddSpriteObject<HelpPage>("HelpPage", parent, 303, 850, 1100, 740, false, -50);
+        AddButton("close_button", h.transform, 1340, 845, 50, 50, -51);
+    }
+
+    /// <summary>DiaryPage: two pages of text, two image anchors, button_pageclose/left/right, an (empty) image atlas.</summary>
+    static void BuildDiaryPage(Transform parent)
+    {
+        DiaryPage d = AddSpriteObject<DiaryPage>("DiaryPage", parent, 253, 880, 1200, 780, false, -50);
+        Transform t = d.transform;
+        d.page1 = AddText("page1", t, 320, 820, -51);
+        d.page2 = AddText("page2", t, 900, 820, -51);
+        d.Image1Pos = Node("Image1Pos", t, 550, 450, -51).transform;
+        d.Image2Pos = Node("Image2Pos", t, 1150, 450, -51).transform;
+        d.ImageAtlas = ScriptableObject.CreateInstance<TextureAtlas>();
+        d.ImageAtlas.name = "Diary";
+        AddButton("button_pageclose", t, 1390, 875, 50, 50, -51);
+        AddButton("button_pageleft", t, 280, 160, 60, 50, -51);
+        AddButton("button_pageright", t, 1370, 160, 60, 50, -51);
+    }
+
+    /// <summary>PickedItemAnimation: its ItemIcon sprite and the four particle prefabs it instantiates.</summary>
+    static void BuildPickedItemAnimation(Transform parent)
+    {
+        PickedItemAnimation p = AddObject<PickedItemAnimation>("PickedItemAnimation", parent, 853, 480, -70);
+        AddSprite("ItemIcon", p.transform, 798, 535, 110, 110, false, -70);
+        p.GrabParticle1 = ParticlePrefab("GrabParticle1");
+        p.GrabParticle2 = ParticlePrefab("GrabParticle2");
+        p.MoveParticle = ParticlePrefab("MoveParticle");
+        p.MoveParticle2 = ParticlePrefab("MoveParticle2");
+    }
+
+    /// <summary>HintEffect: the hint particle prefab and the StartingPosition the particles fly from.</summary>
+    static void BuildHintEffect(Transform parent)
+    {
+        HintEffect h = AddObject<HintEffect>("HintEffect", parent, 0, 0, -70);
+        h.HintParticlePrefab = ParticlePrefab("HintParticle");
+        h.StartingPosition = Node("StartingPosition", h.transform, 75, 65, -70).transform;
+    }
+
+    /// <summary>A particle-system prefab (an asset of its own, referenced by the HUD and instantiated by it).</summary>
+    static GameObject ParticlePrefab(string name)
+    {
+        GameObject go = Node(name, null);
+        go.AddComponent<ParticleSystem>();
+        return go;
+    }
+}
