@@ -89,8 +89,9 @@ public static class GamePrefabs
         a.Hint = hint;
 
         ClueButton clue = AddObject<ClueButton>("ClueButton", bar, 140, 120, -2);
-        AddAnimated("cluesprite", clue.transform, 140, 120, 90, 90, true);
-        AddAnimated("clueactive", clue.transform, 140, 120, 90, 90, true);
+        AddSprite("clickable_area", clue.transform, 140, 120, 90, 90, true, -2);
+        AddAnimated("cluesprite", clue.transform, 140, 120, 90, 90);
+        AddAnimated("clueactive", clue.transform, 140, 120, 90, 90);
         AddSpriteObject<ScreenObject>("Effect", clue.transform, 140, 120, 90, 90, false, -2.5f);
         for (int i = 0; i < 10; i++)
         {
@@ -98,7 +99,8 @@ public static class GamePrefabs
         }
 
         BookButton book = AddObject<BookButton>("BookButton", bar, 240, 120, -2);
-        AddAnimated("booksprite", book.transform, 240, 120, 90, 90, true);
+        AddSprite("clickable_area", book.transform, 240, 120, 90, 90, true, -2);
+        AddAnimated("booksprite", book.transform, 240, 120, 90, 90);
 
         inventory = BuildInventory(bar);
 
@@ -110,10 +112,11 @@ public static class GamePrefabs
         return a;
     }
 
-    /// <summary>An AnimatedSprite sub-object (ClueButton/BookButton look theirs up by name) with one frame sprite.</summary>
-    static AnimatedSprite AddAnimated(string name, Transform parent, float x, float y, float w, float h, bool clickable)
+    /// <summary>An AnimatedSprite sub-object (ClueButton/BookButton look theirs up by name) with one frame sprite;
+    /// the button's own clickable_area takes the clicks.</summary>
+    static AnimatedSprite AddAnimated(string name, Transform parent, float x, float y, float w, float h)
     {
-        return AddSpriteObject<AnimatedSprite>(name, parent, x, y, w, h, clickable, -2);
+        return AddSpriteObject<AnimatedSprite>(name, parent, x, y, w, h, false, -1.9f);
     }
 
     /// <summary>InventoryHUD: seven InventorySlots (MoveInventoryRight counts seven), arrows, header and help text.</summary>

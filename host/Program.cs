@@ -103,15 +103,15 @@ public static class Program
         switch (cmd)
         {
             case "click":
-                Vector3? pos = ScreenPointOf(arg);
-                if (pos == null)
+                if (ScreenPointOf(arg) == null)
                 {
                     Console.WriteLine("[host] no active object named '" + arg + "'");
                     return;
                 }
-                Then(() => Engine.SetMousePosition(pos.Value), 2);
-                Then(() => Engine.SetMouseButton(0, true), 3);
-                Then(() => Engine.SetMouseButton(0, false), 2);
+                // Aimed again at each step: a HUD bar may slide under the mouse.
+                Then(() => Aim(arg), 2);
+                Then(() => { Aim(arg); Engine.SetMouseButton(0, true); }, 3);
+                Then(() => { Aim(arg); Engine.SetMouseButton(0, false); }, 2);
                 break;
             case "rclick":
                 Then(() => Engine.SetMouseButton(1, true), 3);
@@ -154,6 +154,12 @@ public static class Program
                 Console.WriteLine("[host] unknown command '" + cmd + "' (click, rclick, key, type, gui, wait, quit)");
                 break;
         }
+    }
+
+    static void Aim(string name)
+    {
+        Vector3? pos = ScreenPointOf(name);
+        if (pos != null) Engine.SetMousePosition(pos.Value);
     }
 
     /// <summary>Screen position of the named active object: the centre of its clickable sprite (a ScreenObject),

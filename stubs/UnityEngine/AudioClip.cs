@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine, written for this project: AudioClip (a name and a length read from a .wav or .ogg file; no samples are kept).
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using NVorbis;
@@ -49,11 +50,16 @@ namespace UnityEngine
         }
 
         // Length of the first Vorbis stream of an Ogg file, or -1 when it has none or can't be read.
+        // NVorbis refuses files that also hold other streams (a movie's Theora video), so it is handed
+        // only the pages of the Vorbis streams.
         internal static double OggVorbisLength(string fullPath)
         {
             try
             {
-                using (VorbisReader reader = new VorbisReader(fullPath))
+                MemoryStream vorbisPages = VorbisPagesOf(fullPath);
+                if (vorbisPages == null)
+                    return -1;
+                using (VorbisReader reader = new VorbisReader(vorbisPages, true))
                 {
                     if (reader.Channels <= 0 || reader.SampleRate <= 0)
                         return -1;
@@ -64,6 +70,59 @@ namespace UnityEngine
             {
                 return -1;
             }
+        }
+
+        // The Ogg pages whose logical stream starts with a Vorbis identification header; null if there are none.
+        private static MemoryStream VorbisPagesOf(string fullPath)
+        {
+            MemoryStream result = new MemoryStream();
+            HashSet<uint> vorbisStreams = new HashSet<uint>();
+            using (FileStream file = File.OpenRead(fullPath))
+            {
+                byte[] header = new byte[27];
+                while (ReadFully(file, header, 27))
+                {
+                    if (header[0] != 'O' || header[1] != 'g' || header[2] != 'g' || header[3] != 'S')
+                        break;
+                    uint serial = BitConverter.ToUInt32(header, 14);
+                    int segments = header[26];
+                    byte[] lacing = new byte[segments];
+                    if (!ReadFully(file, lacing, segments))
+                        break;
+                    int bodySize = 0;
+                    foreach (byte l in lacing)
+                        bodySize += l;
+                    byte[] body = new byte[bodySize];
+                    if (!ReadFully(file, body, bodySize))
+                        break;
+                    bool beginsStream = (header[5] & 2) != 0;
+                    if (beginsStream && bodySize >= 7 && body[0] == 1 && Encoding.ASCII.GetString(body, 1, 6) == "vorbis")
+                        vorbisStreams.Add(serial);
+                    if (vorbisStreams.Contains(serial))
+                    {
+                        result.Write(header, 0, 27);
+                        result.Write(lacing, 0, segments);
+                        result.Write(body, 0, bodySize);
+                    }
+                }
+            }
+            if (vorbisStreams.Count == 0)
+                return null;
+            result.Position = 0;
+            return result;
+        }
+
+        private static bool ReadFully(Stream stream, byte[] buffer, int count)
+        {
+            int done = 0;
+            while (done < count)
+            {
+                int n = stream.Read(buffer, done, count - done);
+                if (n <= 0)
+                    return false;
+                done += n;
+            }
+            return true;
         }
 
         // Data length / (rate x block size) from the RIFF chunks "fmt " and "data"; -1 when they are missing.

@@ -6,7 +6,7 @@ namespace UnityEngine
         private static GUISkin defaultSkin;
         private static GUISkin currentSkin;
 
-        // Host interface of the stand-in: a GUI.Button or GUILayout.Button whose caption equals this returns
+        // host interface of the stand-in: a GUI.Button or GUILayout.Button whose caption equals this returns
         // true, a GUILayout.Toggle with it flips, a GUILayout.SelectionGrid entry with it is selected.
         // The first control that matches takes the click (one click, one control); the core's frame loop
         // sets it back to null after OnGUI.

@@ -117,7 +117,7 @@ public class ToggleButton : ScreenObject
 
     protected override void Awake()
     {
-        base.Start();
+        base.Awake();
 
 		ToggleOff = GetSprite("Off", false);
 		if(ToggleOff == null)

@@ -35,6 +35,7 @@ public class MouseCursor : MonoBehaviour
 
     protected MouseCursorType _currentType = MouseCursorType.Normal;
     protected GameObject[] cursorObjects;
+    protected bool shownCustomCursor;
     protected PackedTexture _heldItem;
     protected Sprite heldItemSprite;
 
@@ -168,6 +169,7 @@ public class MouseCursor : MonoBehaviour
 
     protected void ShowCursor()
     {
+        shownCustomCursor = _customCursor;
         Screen.showCursor = !_customCursor;
 
         if (cursorObjects == null)
@@ -222,6 +224,11 @@ public class MouseCursor : MonoBehaviour
 
     private void LateUpdate()
     {
+        if (shownCustomCursor != _customCursor)
+        {
+            ShowCursor();
+        }
+
         if (randomTimer > 0f)
         {
             randomTimer -= Time.deltaTime;
