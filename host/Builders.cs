@@ -76,13 +76,15 @@ public static class Builders
         return AddButton<ScreenButton>(name, parent, x, y, w, h, z);
     }
 
-    /// <summary>A ToggleButton as ToggleButton.Awake looks it up: sprites On, Off and hover (On and Off clickable).</summary>
+    /// <summary>A ToggleButton as ToggleButton.Awake looks it up: sprites On, Off and hover, which it swaps
+    /// on hover, and a clickable_area sprite that stays under the mouse meanwhile.</summary>
     public static ToggleButton AddToggle(string name, Transform parent, float x, float y, float w = 40, float h = 40, float z = 0)
     {
         ToggleButton t = AddObject<ToggleButton>(name, parent, x, y, z);
-        AddSprite("On", t.transform, x, y, w, h, true, z);
-        AddSprite("Off", t.transform, x, y, w, h, true, z);
-        AddSprite("hover", t.transform, x, y, w, h, true, z);
+        AddSprite("On", t.transform, x, y, w, h, false, z + 0.1f);
+        AddSprite("Off", t.transform, x, y, w, h, false, z + 0.1f);
+        AddSprite("hover", t.transform, x, y, w, h, false, z + 0.1f);
+        AddSprite("clickable_area", t.transform, x, y, w, h, true, z);
         return t;
     }
 
@@ -91,10 +93,10 @@ public static class Builders
     {
         Slider s = AddObject<Slider>(name, parent, x, y, z);
         s.SlideArea = AddSprite("slidearea", s.transform, x + 50, y, 200, 30, true, z + 0.1f);
-        s.Knob = AddObject<SliderKnob>("knob", s.transform, x + 50, y, z);
+        s.Knob = AddSpriteObject<SliderKnob>("knob", s.transform, x + 50, y, 20, 30, true, z);
         s.Knob.SlideArea = s.SlideArea;
-        AddSpriteObject<ScreenObject>("normal", s.Knob.transform, x + 50, y, 20, 30, true, z);
-        AddSpriteObject<ScreenObject>("hover", s.Knob.transform, x + 50, y, 20, 30, false, z);
+        AddSpriteObject<ScreenObject>("normal", s.Knob.transform, x + 50, y, 20, 30, false, z + 0.05f);
+        AddSpriteObject<ScreenObject>("hover", s.Knob.transform, x + 50, y, 20, 30, false, z + 0.05f);
         s.Left = AddButton("left", s.transform, x, y, 40, 30, z);
         s.Right = AddButton("right", s.transform, x + 260, y, 40, 30, z);
         return s;

@@ -18,7 +18,8 @@ public static class GamePrefabs
         root.AddComponent<InputManager>();
 
         BuildCamera(root.transform);
-        Node("MouseCursor", root.transform).AddComponent<MouseCursor>();
+        BuildMouseCursor(root.transform);
+        BuildActivePlaceSparkle(root.transform);
 
         // Objects whose Awake/Start moves them one level up (transform.parent = transform.parent.parent) sit in "HUD".
         Transform hud = Node("HUD", root.transform).transform;
@@ -34,6 +35,8 @@ public static class GamePrefabs
         BuildDiaryPage(hud);
         BuildPickedItemAnimation(hud);
         BuildHintEffect(hud);
+        // The HUD is drawn by its own camera on layer "HUD" (ActivePlaceSparkle, MouseHoverObject and ZoomView tell it by that).
+        Utils.SetLayerRecursively(hud.gameObject, LayerMask.NameToLayer("HUD"));
 
         Serialize(root.transform);
         // The GUI windows GameMaster.GUIWinActive names take clicks while one of them is open.
@@ -55,6 +58,34 @@ public static class GamePrefabs
         sc.ZoomCamera.enabled = false;
         sc.ZoomBackground = AddSprite("ZoomBackground", sc.transform, 0, Height, Width, Height, false, 50);
         sc.ZoomBackground.gameObject.AddComponent<AlphaFader>();
+    }
+
+    /// <summary>MouseCursor with a cursor object per MouseCursorType it shows (Generic falls back to Normal);
+    /// the Hand cursor plays its AnimatedSprite while a button is down (MouseAnimatedCursor).</summary>
+    static void BuildMouseCursor(Transform parent)
+    {
+        GameObject cursor = Node("MouseCursor", parent, 0, 0, -100);
+        foreach (string type in System.Enum.GetNames(typeof(MouseCursor.MouseCursorType)))
+        {
+            if (type == "Generic") continue;
+            if (type != "Hand") { AddSprite(type, cursor.transform, 0, 0, 48, 48, false, -100); continue; }
+            GameObject hand = Node(type, cursor.transform, 0, 0, -100);
+            AnimatedSprite ani = AddObject<AnimatedSprite>("HandAnimation", hand.transform, 0, 0, -100);
+            for (int i = 0; i < 3; i++) AddSprite("Hand" + i, ani.transform, 0, 0, 48, 48, false, -100);
+            hand.AddComponent<MouseAnimatedCursor>();
+        }
+        cursor.AddComponent<MouseCursor>();
+    }
+
+    /// <summary>ActivePlaceSparkle (GameMaster.Awake finds it) with the sparkle animation it plays on a clickable place.</summary>
+    static void BuildActivePlaceSparkle(Transform parent)
+    {
+        GameObject sparkle = Node("ActivePlaceSparkle", parent);
+        AnimationClip clip = new AnimationClip();
+        clip.name = "Sparkle";
+        clip.length = 1f;
+        sparkle.AddComponent<Animation>().clip = clip;
+        sparkle.AddComponent<ActivePlaceSparkle>();
     }
 
     static Camera MakeCamera(string name, Transform parent)
@@ -119,7 +150,7 @@ public static class GamePrefabs
         return AddSpriteObject<AnimatedSprite>(name, parent, x, y, w, h, false, -1.9f);
     }
 
-    /// <summary>InventoryHUD: seven InventorySlots (MoveInventoryRight counts seven), arrows, header and help text.</summary>
+    /// <summary>InventoryHUD: seven InventorySlots (MoveInventoryRight counts seven), arrows, header, help text and return area.</summary>
     static InventoryHUD BuildInventory(Transform parent)
     {
         InventoryHUD inv = AddObject<InventoryHUD>("InventoryHUD", parent);
@@ -138,6 +169,8 @@ public static class GamePrefabs
         inv.RightMove = AddButton("RightMove", t, 1400, 100, 50, 70, -2);
         inv.Header = AddText("Header", t, 420, 160, -2);
         inv.HelpText = AddText("HelpText", t, 420, 80, -2);
+        // InventoryReturnArea: a sprite of its own behind the slots, clickable while an item is held.
+        AddSprite("InventoryReturnArea", t, 350, 130, 1100, 130, false, -1).gameObject.AddComponent<InventoryReturnArea>();
         return inv;
     }
 
@@ -175,17 +208,19 @@ public static class GamePrefabs
         AddText(tasks.gameObject.AddComponent<ScreenText>());
     }
 
-    /// <summary>TutorialWindow: child message_area, buttons close_button and buttonskip.</summary>
+    /// <summary>TutorialWindow: child message_area, buttons close_button and buttonskip. Its root sits where
+    /// TutorialWindow.Show puts it back, (0, 0, -20), before moving it beside the target.</summary>
     static void BuildTutorialWindow(Transform parent)
     {
-        TutorialWindow w = AddSpriteObject<TutorialWindow>("TutorialWindow", parent, 600, 700, 500, 300, true, -45);
+        TutorialWindow w = AddObject<TutorialWindow>("TutorialWindow", parent, 0, 0, -20);
+        AddSprite("TutorialWindow_sprite", w.transform, 600, 700, 500, 300, true, -45);
         AddText("message_area", w.transform, 850, 650, -46);
         AddButton("close_button", w.transform, 1040, 700, 60, 40, -47);
         AddButton("buttonskip", w.transform, 620, 450, 160, 40, -47).LocalizedTextID = "GUI_SKIP";
     }
 
     /// <summary>OptionsDialogue: close_button, buttonok, sliders slider/slider2, buttondifficulty, toggle1..3.
-    /// Public: the main menu holds one as well.</summary>
+    /// The main menu shows this one too.</summary>
     public static OptionsDialogue BuildOptionsDialogue(Transform parent)
     {
         OptionsDialogue o = AddSpriteObject<OptionsDialogue>("OptionsDialogue", parent, 453, 800, 800, 640, false, -50);

@@ -26,7 +26,7 @@ public static class Levels
     }
 
     /// <summary>"MainMenu": a ScreenMaster with MainMenu (MainMenu.cs fields), its buttons, the profile
-    /// dialogues (PlayerWelcomeButton, PlayerSelector, ProfileNameEdit), DifficultyDialogue and an OptionsDialogue.</summary>
+    /// dialogues (PlayerWelcomeButton, PlayerSelector, ProfileNameEdit) and DifficultyDialogue.</summary>
     public static MainMenu BuildMainMenu()
     {
         ScreenMaster screen = BuildScreen("MainMenu", null);
@@ -55,7 +55,7 @@ public static class Levels
         menu.PlayerSelector = BuildPlayerSelector(dialogs);
         menu.PlayerNameEdit = BuildProfileNameEdit(dialogs);
         menu.Difficulty = BuildDifficulty(dialogs);
-        SetPriority(GamePrefabs.BuildOptionsDialogue(dialogs), 10);
+        // No OptionsDialogue here: its static instance is the GameMaster prefab's, which the menu shows too.
         return menu;
     }
 

@@ -407,7 +407,12 @@ public class ScreenObject : MonoBehaviour {
             if (fadingOut && _isEnabled)
             {
                 fadingOut = false;
-                FadeIn(fadeTimer / TimeToFade, fadeTimer);
+                if (!fadingIn) // set on directly: FadeIn would see it enabled and leave the sprites fading out
+                {
+                    _isEnabled = false;
+                    FadeIn(fadeTimer / TimeToFade, fadeTimer);
+                    return;
+                }
             }
             gameObject.SetActive(value);
             if (value)

@@ -105,6 +105,7 @@ public class ClueButton : ScreenObject
 		{
 			Numbers[i].Hidden = true;
 		}
+		Numbers[count].Hidden = false;
 	}
 	
 	protected override void Update ()

@@ -426,7 +426,7 @@ public class HOItem : ScreenObject
 		}
 		else
 		{
-			if ( InputManager.Instance.AnyButton )
+			if ( !Taken && InputManager.Instance.AnyButton )
 			{
 				if ( ( ItemType == HOItemType.Blood && HOMaster.State == HOScreen.HOState.Blood) ||
 						( ItemType == HOItemType.Fingerprint && HOMaster.State == HOScreen.HOState.Finger) )

@@ -36,10 +36,10 @@ namespace GameCommands
 				}
 				else if(s.IsArea || DisableFade || this.NoFade)
 				{
-					s.Hidden = !Value;
 					AlphaFader fffdr = s.GetFader();
 					fffdr.Stop();
-					fffdr.CurrentAlpha = 1;
+					fffdr.CurrentAlpha = 1; // before hiding: a fader left with HideOnZero shows the sprite on this
+					s.Hidden = !Value;
 				}
 				else
 				{

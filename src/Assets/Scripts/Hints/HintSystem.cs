@@ -1021,7 +1021,7 @@ class HintParser
 			
 			foreach (StringTree child in forLine.Children)
 			{
-				HintCondition childCond = CompileHintCondition(child);
+				HintCondition childCond = CompileHintCondition(child.Value);
 				if (childCond != null)
 				{
 					cond.Add(childCond);

@@ -280,8 +280,10 @@ namespace PSDImport
 						if (boundsLayer != null)
 						{
 							curLayer.BoundsLayer = boundsLayer;
+							boundsLayer = null; // like the pivot: for the next layer (a group's children inherit it)
 						}
 
+						curLayer.Parent = currentGroup; // before the pivot: CroppedRect reads Parent.BoundsLayer
 						if (pivotLayer != null)
 						{
 							Vector2 pivot = new Vector2(pivotLayer.Rect.X + 0.5f * pivotLayer.Rect.Width, (Height - pivotLayer.Rect.Y - 0.5f * pivotLayer.Rect.Height));
@@ -289,7 +291,6 @@ namespace PSDImport
 							pivotLayer = null;
 						}
 
-						curLayer.Parent = currentGroup;
 						if (currentGroup == null)
 						{
 							curLayer.Z = newZ;

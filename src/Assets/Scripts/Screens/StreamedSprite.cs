@@ -21,7 +21,7 @@ public class StreamedSprite : ScreenObject
 	protected float timer;
 	protected bool forward = true;
 
-	protected int _current;
+	protected int _current = -1; // no frame loaded yet: Start's Rewind loads the first one
 	protected string[] FrameNames;
 	public Renderer TargetRenderer;
 

@@ -1383,6 +1383,7 @@ public class GameMaster : MonoBehaviour
         }
 
         Instance.Inventory.AddItem(inv, count);
+        Instance.UpdateInventory();
     }
 
     public void ReportItemPickingAniFinished(string itemID)
@@ -2567,7 +2568,7 @@ public class GameMaster : MonoBehaviour
             save.FindOrCreateNode("CaseGained");
 
         if (FinishedGame)
-            save.AddNode("FINISHED");
+            save.FindOrCreateNode("FINISHED");
         else
             save.DeleteNode("FINISHED");
 

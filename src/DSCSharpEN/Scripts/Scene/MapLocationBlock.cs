@@ -31,6 +31,7 @@ public class MapLocationBlock : ScreenObject
     {
         get
         {
+            Start(); // MapGui.Start may ask before this block's own Start ran
             if (_blocked)
             {
                 return false;

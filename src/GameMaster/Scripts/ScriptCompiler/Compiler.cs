@@ -478,7 +478,7 @@ namespace GameCommands
             if(cl == null)
                 throw new Exception("Cannot add command, no context on line " + sourceLine.lineIDX);
             
-            var last = cl.Commands.Last() as Conditional;
+            var last = cl.Commands.LastOrDefault() as Conditional;
             if (last == null)
                 throw new Exception("Else without if on line " + sourceLine.lineIDX);
 

@@ -17,6 +17,7 @@ public class ClueBoardConnection : ScreenObject
 		{
 			this.gameObject.SetActive(false);
 		}
+		CheckState(); // the board may have checked it before this Start ran (Start waits while inactive)
 	}
 	
 	public void CheckState()

@@ -71,6 +71,17 @@ public class ClueBoardItem : ScreenObject
 		}
 	}
 
+	// A held clue used on the item goes to the script's "OnClue $par1" event (the compiler checks its keys as clues)
+	public override void OnItemUse(string item)
+	{
+		if (CustomScript != null && CustomScript.HasEvent("OnClue", false, true))
+		{
+			CustomScript.FireEvent("OnClue", item);
+			return;
+		}
+		base.OnItemUse(item);
+	}
+
 	// After ClueBoard.Update, which clears the label every frame
 	private void LateUpdate()
 	{

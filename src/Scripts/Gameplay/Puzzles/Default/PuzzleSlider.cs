@@ -275,8 +275,9 @@ public class PuzzleSlider : PuzzleBase
             foreach (PuzzleSliderLine l in path)
             {
                 l.Activated = true;
-                AddLine();
             }
+            activatedLines += path.Count - 1;
+            AddLine();
             return;
         }
 

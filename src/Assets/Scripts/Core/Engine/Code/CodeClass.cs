@@ -173,6 +173,7 @@ namespace GameCommands
                 Queries.Remove(eventID);//remove
                 response(this, value);
             }
+            else if (Owner != null) Owner.ReturnValue(eventID, value);// a state's event answers the query its master was asked
         }
 
         public void FireEvent(string eventID)

@@ -95,7 +95,7 @@ namespace GameCommands
                 }
                 Current++;
 
-                if (BreakExecution)
+                if (BreakExecution || (GetEvent() != null && GetEvent().BreakExecution))
                 {
                     BreakExecution = false;
                     Current = Commands.Count;

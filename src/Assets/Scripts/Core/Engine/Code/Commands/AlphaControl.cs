@@ -42,8 +42,8 @@ namespace GameCommands
                 {
                     if (FaderTarget.IsFading)
                         return false;
-                    else
-                        return true;
+                    isFading = false; // done: the next run fades again
+                    return true;
                 }
             }
 

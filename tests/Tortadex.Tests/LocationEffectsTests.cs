@@ -1,0 +1,331 @@
+// Location play, part 2 (jobs J16-J20): messages, tutorials, object effects, camera and cursor, HUD control.
+using System;
+using UnityEngine;
+using Xunit;
+using static Builders;
+
+public class LocationEffectsTests
+{
+    // A location holding a clickable "Door" and what content adds, with the script; the game waits out its 0.5 s input block.
+    static ScreenMaster Play(string script, Action<ScreenMaster> content = null)
+    {
+        Game.Reset(Game.Data("LocationEffects"));
+        ScreenMaster s = Game.Location("Loc", script, m =>
+        {
+            AddSpriteObject<ScreenObject>("Door", m.transform, 100, 700, 200, 300, true);
+            if (content != null) content(m);
+        });
+        Game.Seconds(0.6f);
+        return s;
+    }
+
+    [Fact]
+    public void J16_BlackbarShowsTextForItsVoiceOverThenTheDelayedOne()
+    {
+        Play("Object Door\n\tOnClick\n\t\tBlackbar MSG_Voice\n\t\tDelayedBlackbar MSG_Next\n\t\tLog \"door clicked\"\n");
+        Game.Click("Door");
+        Assert.Equal("Hello there.", Blackbar.VisibleText);
+        Assert.True(Game.Logged("TMP:door clicked"));
+        Game.Seconds(4.5f); // past the 3 s a short text gets: the 6 s voice-over sets the time
+        Assert.Equal("Hello there.", Blackbar.VisibleText);
+        Game.Seconds(1.5f);
+        Assert.Equal("Next line.", Blackbar.VisibleText);
+        Game.Seconds(3.1f);
+        Assert.False(Blackbar.IsActive);
+    }
+
+    [Fact]
+    public void J16_BlackbarRules_NoVoiceSkipClearRandom()
+    {
+        Play("Object Door\n\tOnClick\n\t\tBlackbarNoDLG MSG_Voice\n\t\tDelayedBlackbar MSG_A\n\t\tDelayedBlackbar MSG_B\n"
+            + "Object Lamp\n\tOnClick\n\t\tClearBlackbar\n\t\tMessage MSG_Next\n"
+            + "Object Bell\n\tOnClick\n\t\tBlackbar MSG_A MSG_B\n", m =>
+        {
+            AddSpriteObject<ScreenObject>("Lamp", m.transform, 400, 700, 200, 300, true);
+            AddSpriteObject<ScreenObject>("Bell", m.transform, 700, 700, 200, 300, true);
+        });
+        Game.Click("Door");
+        Assert.Equal("Hello there.", Blackbar.VisibleText);
+        Assert.False(SoundManager.VoiceOverSource.isPlaying); // no voice-over: the text gets 3 s
+        Game.Seconds(3.1f);
+        Assert.Equal("Line A.", Blackbar.VisibleText);
+        Game.Key(KeyCode.Space); // skips to the next text
+        Assert.Equal("Line B.", Blackbar.VisibleText);
+        Game.Click("Door");
+        Game.Click("Lamp"); // clears the text and the queue, then a message of its own
+        Assert.Equal("Next line.", Blackbar.VisibleText);
+        Game.Seconds(3.1f);
+        Assert.False(Blackbar.IsActive);
+        Game.Click("Bell");
+        Assert.Contains(Blackbar.VisibleText, new[] { "Line A.", "Line B." });
+    }
+
+    [Fact]
+    public void J16_MessageBoxAnswersByMouseAndKeys()
+    {
+        Play("Object Door\n\tOnClick\n\t\tBlackbar MSG_A\n");
+        string answers = "";
+        HudMessage.MessageCallback cb = (id, t) => answers += id + ":" + t + " ";
+        HudMessage.ShowMessage("Title", "Text", cb, 7, HudMessage.MessageType.OKCANCEL);
+        Game.Frames(2);
+        Game.Click("Door"); // the box takes the clicks while it is open
+        Assert.Null(Blackbar.VisibleText);
+        Game.Click("buttoncancel");
+        Assert.False(HudMessage.IsActive);
+        HudMessage.ShowMessage("Title", "Text", cb, 8, HudMessage.MessageType.OK);
+        Game.Key(KeyCode.Return);
+        HudMessage.ShowMessage("Title", "Text", cb, 9, HudMessage.MessageType.OKCANCEL);
+        Game.Key(KeyCode.Escape);
+        Assert.Equal("7:CANCEL 8:OK 9:CANCEL ", answers);
+        Assert.False(PauseDialogue.IsActive); // Escape went to the box only
+    }
+
+    static string TutorialText
+    {
+        get { return GameObject.Find("TutorialWindow").transform.Find("message_area").GetComponent<ScreenText>().Text; }
+    }
+
+    [Fact]
+    public void J17_StartTutorialAsksThenTutorialShowsAndClosesOnClick()
+    {
+        Play("Object Door\n\tOnClick\n\t\tStartTutorial TUT_Start\n\t\tTutorial TUT_A Door\n");
+        Game.Click("Door");
+        Assert.True(HudMessage.IsActive);
+        Assert.False(TutorialWindow.IsActive); // the script waits for the answer
+        Game.Click("buttonok");
+        Assert.True(TutorialWindow.TutorialEnabled);
+        Assert.True(TutorialWindow.IsActive);
+        Assert.Equal("Click the door.", TutorialText);
+        Assert.Equal(270f, GameObject.Find("TutorialWindow").transform.position.x); // beside the door, on its right
+        Game.Click("close_button");
+        Assert.False(TutorialWindow.IsActive);
+    }
+
+    [Fact]
+    public void J17_TutorialRules_CancelForcedQueueSkip()
+    {
+        Play("Object Door\n\tOnClick\n\t\tStartTutorial TUT_Start\n\t\tTutorial TUT_A\n\t\tTutorialForced TUT_B\n\t\tDelayedTutorialForced TUT_A\n"
+            + "Object Lamp\n\tOnClick\n\t\tDelayedTutorial TUT_B\n", m => AddSpriteObject<ScreenObject>("Lamp", m.transform, 400, 700, 200, 300, true));
+        Game.Click("Door");
+        Game.Key(KeyCode.Escape); // no tutorials: only the forced ones show
+        Assert.False(TutorialWindow.TutorialEnabled);
+        Assert.Equal("Look at the lamp.", TutorialText);
+        Game.ClickAt(new Vector3(800, 200, 0)); // any click closes it; the queued one follows
+        Assert.True(TutorialWindow.IsActive);
+        Assert.Equal("Click the door.", TutorialText);
+        Game.ClickAt(new Vector3(800, 200, 0));
+        Assert.False(TutorialWindow.IsActive);
+        Game.Click("Lamp");
+        Assert.False(TutorialWindow.IsActive);
+        TutorialWindow.TutorialEnabled = true; // as the options toggle sets it
+        Game.Click("Lamp");
+        Assert.Equal("Look at the lamp.", TutorialText);
+        Game.Click("buttonskip");
+        Assert.False(TutorialWindow.IsActive);
+        Assert.False(TutorialWindow.TutorialEnabled);
+    }
+
+    // An AnimatedSprite with its frame sprites, as a scene holds it (the frames exist before its Awake).
+    static AnimatedSprite AddAnimated(string name, Transform parent, float x, float y, int frames)
+    {
+        GameObject go = Node(name, parent, x, y);
+        for (int i = 0; i < frames; i++) AddSprite(name + i, go.transform, x, y, 100, 100);
+        return go.AddComponent<AnimatedSprite>();
+    }
+
+    static int ShownFrame(AnimatedSprite a)
+    {
+        int shown = -1, i = 0;
+        foreach (Transform f in a.transform) { if (f.gameObject.activeSelf) shown = shown == -1 ? i : -2; i++; }
+        return shown;
+    }
+
+    static Sprite SpriteNamed(string name) { return GameObject.Find(name).GetComponent<Sprite>(); }
+
+    [Fact]
+    public void J18_ScriptHidesFadesAnimatesAndShowsObjects()
+    {
+        ScreenObject lamp = null; AnimatedSprite spin = null;
+        Play("Object Door\n\tOnClick\n\t\tDisable Lamp\n\t\tHideSprite Glow\n\t\tWaitFadeAlpha Shade 0.5 0.5\n\t\tWaitAnimation Spinner\n\t\tEnable Lamp\n\t\tShowSprite Glow\n", m =>
+        {
+            lamp = AddSpriteObject<ScreenObject>("Lamp", m.transform, 400, 700, 150, 150, false);
+            AddSprite("Glow", m.transform, 600, 700, 100, 100);
+            AddSprite("Shade", m.transform, 800, 700, 100, 100);
+            spin = AddAnimated("Spinner", m.transform, 1000, 700, 3);
+        });
+        Sprite glow = SpriteNamed("Glow"), shade = SpriteNamed("Shade");
+        Assert.Equal(0, ShownFrame(spin));
+        Game.Click("Door");
+        Assert.False(lamp.IsEnabled);
+        Assert.False(GameMaster.Instance.InputActive); // the script waits for the fade
+        Game.Seconds(0.25f);
+        Assert.False(lamp.gameObject.activeSelf);
+        Assert.True(glow.Hidden);
+        Assert.InRange(shade.SpriteColor.a, 0.55f, 0.95f);
+        Console.WriteLine("a=" + shade.SpriteColor.a + " frame=" + ShownFrame(spin) + " playing=" + spin.Playing);
+        Game.Seconds(0.35f);
+        Assert.Equal(0.5f, shade.SpriteColor.a);
+        Assert.True(spin.Playing);
+        Assert.False(lamp.gameObject.activeSelf);
+        Game.Seconds(0.5f);
+        Console.WriteLine("a=" + shade.SpriteColor.a + " frame=" + ShownFrame(spin) + " playing=" + spin.Playing);
+        Assert.False(spin.Playing);
+        Assert.Equal(2, ShownFrame(spin)); // a one-shot stays on its last frame
+        Assert.True(lamp.IsEnabled && lamp.gameObject.activeSelf);
+        Assert.False(glow.Hidden);
+        Assert.True(GameMaster.Instance.InputActive);
+    }
+
+    [Fact]
+    public void J18_EffectRules_RepeatsNoFadeAndWaits()
+    {
+        ScreenObject lamp = null; Animation chest = null;
+        Play("Object Door\n\tOnClick\n\t\tHideSprite Glow\n\t\tWaitFadeAlpha Shade 0 0.3\n"
+            + "Object Bell\n\tOnClick\n\t\tShowSprite Glow\n\t\tSetAlpha Shade 1\n"
+            + "Object Knob\n\tOnClick\n\t\tHideSpriteNF Glow\n\t\tDisable Lamp\n\t\tEnableNoFade Lamp\n\t\tWaitAnimation Chest open\n", m =>
+        {
+            AddSpriteObject<ScreenObject>("Bell", m.transform, 400, 300, 100, 100, true);
+            AddSpriteObject<ScreenObject>("Knob", m.transform, 600, 300, 100, 100, true);
+            lamp = AddSpriteObject<ScreenObject>("Lamp", m.transform, 400, 700, 150, 150, false);
+            AddSprite("Glow", m.transform, 600, 700, 100, 100);
+            AddSprite("Shade", m.transform, 800, 700, 100, 100);
+            chest = Node("Chest", m.transform).AddComponent<Animation>();
+            AnimationClip open = new AnimationClip();
+            open.length = 1f;
+            chest.AddClip(open, "open");
+        });
+        Sprite glow = SpriteNamed("Glow"), shade = SpriteNamed("Shade");
+        for (int run = 0; run < 2; run++) // the same commands act again on their second run
+        {
+            Game.Click("Door");
+            Game.Seconds(0.4f);
+            Assert.True(glow.Hidden);
+            Assert.Equal(0f, shade.SpriteColor.a);
+            Game.Click("Bell");
+            Game.Seconds(0.3f);
+            Assert.False(glow.Hidden);
+            Assert.Equal(1f, shade.SpriteColor.a);
+        }
+        Game.Click("Knob");
+        Assert.True(glow.Hidden); // hidden at once, after the faded show before
+        Assert.True(chest.IsPlaying("open"));
+        Assert.False(GameMaster.Instance.InputActive); // the script waits for the animation
+        Game.Seconds(0.4f);
+        Assert.True(lamp.IsEnabled);
+        Assert.Equal(1f, lamp.AllSprites[0].SpriteColor.a); // turned back on during its fade-out: shown
+        Game.Seconds(0.7f);
+        Assert.True(GameMaster.Instance.InputActive);
+    }
+
+    static void MouseAt(float x, float y) { Engine.SetMousePosition(new Vector3(x, y, 0)); }
+
+    [Fact]
+    public void J18_HoverColorizerSparkleAndStreamedFrames()
+    {
+        MouseHoverObject hover = null; AnimatedSprite hoverAni = null; SpriteColorizer tint = null; StreamedSprite fire = null;
+        Play("Object Door\n\tOnClick\n\t\tAnimation Fire\n", m =>
+        {
+            AddSpriteObject<Transition>("Exit", m.transform, 1300, 900, 100, 100, true);
+            AddSpriteObject<ScreenObject>("Poster", m.transform, 1300, 700, 100, 100, true).DontShowSparkle = true;
+            hover = AddObject<MouseHoverObject>("Hover", m.transform, 500, 400);
+            hover.Detectors = new[] { AddSprite("HoverArea", hover.transform, 500, 400, 100, 100) };
+            hover.VisibleOnMouse = new[] { AddSprite("Glint", hover.transform, 500, 400, 100, 100) };
+            hover.InvisibleOnMouse = new Sprite[0];
+            hover.VisibleAnimation = hoverAni = AddAnimated("HoverAni", m.transform, 500, 400, 3);
+            hoverAni.SpriteAnimation = AnimatedSprite.AnimationType.OneShotBackwards;
+            GameObject t = Node("Tint", m.transform);
+            AddSprite("TintA", t.transform, 700, 400, 50, 50);
+            AddText("TintText", t.transform, 700, 400);
+            tint = t.AddComponent<SpriteColorizer>();
+            fire = AddSpriteObject<StreamedSprite>("Fire", m.transform, 900, 400, 100, 100, false);
+            fire.StreamedPath = "Frames/Fire";
+            fire.FrameCount = 3;
+            fire.NoAutoPlay = true;
+            fire.TargetRenderer = fire.GetComponentInChildren<MeshRenderer>();
+        });
+        Func<string> fireFrame = () => fire.TargetRenderer.material.mainTexture.name;
+        Assert.Equal("Fire00000", fireFrame()); // its first frame from the start
+        Game.Click("Door");
+        Assert.Equal("Fire00000", fireFrame());
+        Game.Seconds(0.12f);
+        Assert.Equal("Fire00001", fireFrame());
+        Game.Seconds(0.22f);
+        Assert.Equal("Fire00000", fireFrame()); // looped
+
+        MouseAt(550, 350);
+        Game.Seconds(0.15f);
+        Assert.False(hover.VisibleOnMouse[0].Hidden);
+        Assert.Equal(1, ShownFrame(hoverAni)); // playing forward
+        MouseAt(50, 500);
+        Game.Frames(2);
+        Assert.True(hover.VisibleOnMouse[0].Hidden);
+        Assert.True(hoverAni.Playing);
+        Game.Seconds(0.5f);
+        Assert.Equal(0, ShownFrame(hoverAni)); // and back
+        Assert.False(hoverAni.Playing);
+
+        tint.SpriteColor = Color.red;
+        Game.Frames(1);
+        Assert.Equal(Color.red, SpriteNamed("TintA").SpriteColor);
+        Assert.Equal(Color.red, GameObject.Find("TintText").GetComponent<ScreenText>().TextColor);
+
+        Transform sparkle = GameObject.Find("ActivePlaceSparkle").transform; // Casual: it shows the door, the only place to click
+        bool seen = false;
+        for (int i = 0; i < 150 && !seen; i++) { Game.Frames(1); seen = sparkle.position.y > 0; }
+        Console.WriteLine("sparkle " + sparkle.position);
+        Assert.Equal(new Vector3(200, 550, 2), sparkle.position);
+    }
+
+    static Camera LocationCamera { get { return SceneCamera.Instance.LocationCamera; } }
+
+    static bool CursorShown(string type) { return MouseCursor.Instance.transform.Find(type).gameObject.activeSelf; }
+
+    [Fact]
+    public void J19_CameraFollowsItsPathAndEachObjectShowsItsCursor()
+    {
+        CameraAni path = null;
+        Play("Object Door\n\tOnClick\n\t\tSceneCamera CamPath\n\t\tSetMouseCursor Bell Look\n\t\tSetCursorText Bell NAME_Door\n\t\tPickItem Key\n"
+            + "Object Bell\n\tOnClick\n\t\tResetSceneCamera\n", m =>
+        {
+            AddSpriteObject<ScreenObject>("Bell", m.transform, 400, 300, 100, 100, true).CursorType = MouseCursor.MouseCursorType.Hand;
+            path = AddObject<CameraAni>("CamPath", m.transform, 600, 400);
+        });
+        PackedTexture icon = PackedTexture.Create(32, 32, new Color[32 * 32]);
+        TextureAtlas.PackTextures("Items", new System.Collections.Generic.List<PackedTexture> { icon }, 64, 1, 0);
+        TortadexProjectSettings.GetInventoryData("Key").InventoryIcon = icon; // the item asset's icon
+
+        MouseAt(450, 250);
+        Game.Frames(2);
+        Assert.Equal(MouseCursor.MouseCursorType.Hand, MouseCursor.Instance.CurrentType);
+        Assert.True(CursorShown("Hand") && !CursorShown("Normal"));
+        Assert.Equal(new Vector3(450, 250, -100), MouseCursor.Instance.transform.position);
+        MouseAt(50, 500);
+        Game.Frames(2);
+        Assert.True(CursorShown("Normal") && !CursorShown("Hand"));
+
+        Game.Click("Door");
+        path.transform.position = new Vector3(700, 450, 0); // as its animation moves it
+        path.transform.localScale = new Vector3(1, 0.5f, 1);
+        Game.Frames(1);
+        Assert.Equal(new Vector3(700, 450, -500), LocationCamera.transform.position);
+        Assert.Equal(240f, LocationCamera.orthographicSize);
+
+        Game.Seconds(2f); // the picked key flies to its slot
+        MouseAt(450, 250);
+        Game.Frames(2);
+        Assert.Equal(MouseCursor.MouseCursorType.Look, MouseCursor.Instance.CurrentType);
+        Assert.True(CursorShown("Look"));
+        Assert.Equal("Old door", MouseCursor.Instance.MouseCursorMessage);
+        Game.Click("Bell");
+        Assert.Equal(new Vector3(853, 480, -500), LocationCamera.transform.position);
+        Assert.Equal(480f, LocationCamera.orthographicSize);
+
+        Game.Click("Slot1");
+        Assert.Same(icon, MouseCursor.Instance.HeldItem);
+        Transform held = MouseCursor.Instance.transform.Find("HeldItem");
+        Assert.True(held.gameObject.activeSelf);
+        Game.ClickAt(new Vector3(800, 500, 0), 1); // right click puts it back
+        Assert.Null(MouseCursor.Instance.HeldItem);
+        Assert.False(held.gameObject.activeSelf);
+    }
+}

@@ -1,0 +1,296 @@
+// J8 (compile a location script) and J9 (run its events): scripts compiled by ScreenMaster.Start onto a
+// level's objects, events fired by clicks through the GameMaster, run by the VM frame by frame.
+using System;
+using System.Linq;
+using GameCommands;
+using UnityEngine;
+using Xunit;
+
+public class ScriptEngineTests
+{
+    // A room as its scene holds it: Door, Lamp, a zoom view and an NPC.
+    // The script is written with 4 spaces for a tab.
+    static ScreenMaster Room(string script)
+    {
+        ScreenMaster room = Game.Location("Room", script.Replace("    ", "\t"), s =>
+        {
+            Builders.AddSpriteObject<ScreenObject>("Door", s.transform, 100, 800, 200, 300, true);
+            Builders.AddSpriteObject<ScreenObject>("Lamp", s.transform, 600, 800, 200, 300, true);
+            Builders.AddSpriteObject<ZoomView>("Closeup", s.transform, 300, 700, 800, 500, false, -2);
+            Builders.AddSpriteObject<NPC>("Guard", s.transform, 1100, 800, 200, 400, true);
+        });
+        Game.Seconds(1); // input is held for 0.5 s after a scene loads
+        return room;
+    }
+
+    static T Obj<T>(string name) where T : Component
+    {
+        return ScreenMaster.GetCurrentMainScreen().transform.Find(name).GetComponent<T>();
+    }
+
+    static string[] Said()
+    {
+        return Game.Log.Where(l => l.StartsWith("Log: TMP:")).Select(l => l.Substring(9).Trim()).ToArray();
+    }
+
+    static string[] Errors()
+    {
+        return Game.Log.Where(l => l.StartsWith("Error") || l.StartsWith("Exception")).ToArray();
+    }
+
+    [Fact]
+    public void LocationScriptCompilesOntoItsObjects()
+    {
+        Game.Reset();
+        Room(@"
+// the door
+Object Door
+    State Closed
+        OnClick
+            if not Trigger DLGTutorial
+                Blackbar ""It is locked""
+            else
+                SetState Open
+    State Open
+        OnState
+            StateSwitch Lamp
+                On
+                    ShowSprite Lamp_sprite
+                default
+                    HideSpriteNF Lamp_sprite
+    Knock $times $how
+        StringSwitch $times
+            1, 2
+                WaitSeconds 0.5
+            default
+                Knock 1 loud
+Object Lamp
+    State Off
+    State On
+        OnState
+            SetAlpha Lamp_sprite 0.5
+Zoom Closeup
+    OnZoomOpen
+        Call Door Knock
+NPC Guard
+    OnClick
+        Say ""Halt""
+");
+        Assert.Empty(Errors());
+        CodeClass door = Obj<ScreenObject>("Door").CustomScript;
+        Assert.Equal(new[] { "Closed", "Open" }, door.States.Keys);
+        Assert.Equal("Closed", door.CurrentStateName);
+
+        Conditional cond = (Conditional)door.States["Closed"].Events["OnClick"].Commands.Single();
+        Assert.IsType<NotCondition>(cond.Condition);
+        Assert.IsType<GuiMessages>(cond.Main.Commands.Single());
+        Assert.IsType<StateControl>(cond.Alternative.Commands.Single());
+
+        SwitchList states = (SwitchList)door.States["Open"].Events["OnState"].Commands.Single();
+        Assert.Same(Obj<ScreenObject>("Lamp"), ((StateSwitch)states.Switch).Target);
+        Assert.Equal(new[] { "On", "default" }, states.Switch.Values.Keys);
+
+        CommandEvent knock = door.Events["Knock"];
+        Assert.Equal(0, knock.ParamNames["$times"]);
+        Assert.Equal(1, knock.ParamNames["$how"]);
+        SwitchList times = (SwitchList)knock.Commands.Single();
+        Assert.Equal("$times", times.Argument);
+        Assert.Same(times.Branches[times.Switch.Values["1"]], times.Branches[times.Switch.Values["2"]]);
+        Assert.Equal("CallEvent", times.Branches[times.Switch.Default].Commands.Single().ToString());
+
+        Assert.Equal(new[] { "Off", "On" }, Obj<ScreenObject>("Lamp").CustomScript.States.Keys);
+        Assert.Equal("CallEvent", Obj<ZoomView>("Closeup").CustomScript.Events["OnZoomOpen"].Commands.Single().ToString());
+        Assert.IsType<CharacterControl>(Obj<NPC>("Guard").CustomScript.Events["OnClick"].Commands.Single());
+    }
+
+    [Fact]
+    public void BadScriptsAreRefusedWithTheirLine()
+    {
+        Game.Reset();
+        ScreenMaster room = Room("");
+        Action<string, string> refused = (script, message) =>
+        {
+            room.ScreenScript = new TextAsset(script.Replace("    ", "\t"));
+            Exception e = Assert.ThrowsAny<Exception>(() => room.CompileScripts());
+            Assert.Equal(message, e.Message);
+        };
+        refused("Object Door\nObject Ghost", "Couldn't find screen object Ghost in the scene, definition line 1");
+        refused("Object Door Lamp", "Object definition requires object type and object id - line 0");
+        refused("Object Door\n    OnClick\n        WaitSeconds 1 2", "Compiler error: wrong param count on line 2 WaitSeconds requires 1");
+        refused("Object Door\n    OnClick\n        if Trigger\n            Log x", "No parameters for trigger test");
+        refused("Object Door\n    OnClick\n            Log x", "Too many tabs on line 2 - Log x");
+        refused("Object Door\n    OnClick\n        Log x\n        else\n            Log y", "Else without if on line 3");
+        refused("Object Door\n    OnClick\n        else\n            Log y", "Else without if on line 2");
+        refused("Object Door\n    OnClick\n        Object Lamp", "Can't define object inside event, line 2");
+        refused("Object Door\n    OnClick\n        Undefined 1", "Can't locate custom event Undefined in object script Room\\Door");
+    }
+    [Fact]
+    public void ClickedEventRunsInOrderWaitsAndLocksInput()
+    {
+        Game.Reset();
+        Room(@"
+Object Door
+    State Closed
+        OnState
+            Log ""closed""
+        OnClick
+            Log ""knock""
+            WaitSeconds 1
+            Log ""creak""
+            SetState Open
+    State Open
+        OnState
+            Log ""open""
+Object Lamp
+    OnClick
+        Log ""lamp""
+");
+        Game.Click("Door");
+        Assert.Equal(new[] { "closed", "knock" }, Said());
+        Assert.True(VM.PendingBlockingAction);
+        Game.Click("Lamp"); // ignored: the door's event holds the input
+        Assert.Equal(new[] { "closed", "knock" }, Said());
+        Game.Seconds(1);
+        Assert.Equal(new[] { "closed", "knock", "creak", "open" }, Said());
+        Assert.Equal("Open", Obj<ScreenObject>("Door").CurrentState);
+        Assert.False(VM.PendingBlockingAction);
+        Game.Click("Lamp");
+        Assert.Equal("lamp", Said().Last());
+    }
+
+    [Fact]
+    public void ItemUseAndCustomEventsGetTheirParameters()
+    {
+        Game.Reset();
+        Room(@"
+Object Door
+    OnItemUse
+        Key
+            Log ""unlocked""
+        Rope, Wire
+            Log ""tied""
+        default
+            Log ""no""
+    OnClick
+        Greet Anna loud
+        Greet Bob
+    Greet $who $how
+        StringSwitch $who
+            Anna
+                Log ""hi Anna""
+                StringSwitch $how
+                    loud
+                        Log ""HI""
+                    default
+                        Log ""hi""
+            default
+                Log ""who?""
+");
+        ScreenObject door = Obj<ScreenObject>("Door");
+        door.OnItemUse("Key");
+        door.OnItemUse("Wire");
+        door.OnItemUse("Hammer");
+        Game.Click("Door");
+        Assert.Equal(new[] { "unlocked", "tied", "no", "hi Anna", "HI", "who?" }, Said());
+    }
+
+    [Fact]
+    public void ReturnAnswersQueriesAndEndsTheEvent()
+    {
+        Game.Reset();
+        Room(@"
+NPC Guard
+    Ask $what
+        StringSwitch $what
+            name
+                return Hans
+                Log ""after return""
+            default
+                return 0
+        Log ""after switch""
+    State Asleep
+        OnIdleCheck
+            if Trigger DLGTutorial
+                return true
+            return false
+");
+        NPC guard = Obj<NPC>("Guard");
+        string answer = null;
+        guard.CustomScript.FireQuery("Ask", "name", (sender, v) => answer = (string)v);
+        Assert.Equal("Hans", answer);
+        guard.CustomScript.FireQuery("Ask", "weather", (sender, v) => answer = (string)v);
+        Assert.Equal("0", answer);
+        Assert.Empty(Said());
+
+        // NPC.IsIdle asks OnIdleCheck, here answered from inside a state: the active model shows for "true".
+        guard.IdleModel = Builders.Node("Idle", guard.transform);
+        guard.ActiveModel = Builders.Node("Active", guard.transform);
+        guard.UpdateSceneModel();
+        Assert.False(guard.ActiveModel.activeSelf);
+        GameMaster.SetTrigger("DLGTutorial", true);
+        guard.UpdateSceneModel();
+        Assert.True(guard.ActiveModel.activeSelf);
+        Assert.False(guard.IdleModel.activeSelf);
+    }
+
+    [Fact]
+    public void SetStateResetStateAndTriggersDriveTheScript()
+    {
+        Game.Reset();
+        Room(@"
+Object Lamp
+    State Off
+        OnState
+            Log ""off""
+    State On
+        OnState
+            Log ""on""
+Object Door
+    OnClick
+        StateSwitch Lamp
+            Off
+                SetState Lamp On
+                SetState Lamp On
+                SetTrigger DLGTutorial
+            default
+                ResetState Lamp
+                if not Trigger DLGTutorial
+                    SetState Lamp Off
+                else
+                    ResetTrigger DLGTutorial
+");
+        Game.Click("Door");
+        Assert.Equal(new[] { "off", "on" }, Said());
+        Assert.True(GameMaster.EvalTrigger("DLGTutorial"));
+        Game.Click("Door");
+        Assert.Equal(new[] { "off", "on", "on" }, Said());
+        Assert.False(GameMaster.EvalTrigger("DLGTutorial"));
+        Game.Click("Door");
+        Assert.Equal(new[] { "off", "on", "on", "on", "off" }, Said());
+        Assert.Equal("Off", Obj<ScreenObject>("Lamp").CurrentState);
+    }
+
+    [Fact]
+    public void ScriptStateIsSavedAndLoadedWithItsObject()
+    {
+        Game.Reset();
+        string script = @"
+Object Door
+    State Closed
+        OnState
+            Log ""closed""
+        OnClick
+            SetState Open
+    State Open
+        OnState
+            Log ""open""
+";
+        Room(script);
+        Game.Click("Door");
+        GameMaster.LoadScene("Room");
+        Game.Seconds(3);
+        Console.WriteLine(System.IO.File.ReadAllText(GameMaster.SaveFileName));
+        Assert.Equal(new[] { "closed", "open", "open" }, Said());
+        Assert.Equal("Open", Obj<ScreenObject>("Door").CurrentState);
+    }
+}
