@@ -27,6 +27,7 @@ public static class GamePrefabs
         gm.ZoomFrameHUD = BuildZoomFrame(hud);
         BuildHudMessage(hud);
         BuildBlackbar(hud);
+        BuildDialogue(hud);
         BuildTasksHUD(hud);
         BuildTutorialWindow(hud);
         BuildOptionsDialogue(hud);
@@ -143,11 +144,13 @@ public static class GamePrefabs
         return a;
     }
 
-    /// <summary>An AnimatedSprite sub-object (ClueButton/BookButton look theirs up by name) with one frame sprite;
-    /// the button's own clickable_area takes the clicks.</summary>
+    /// <summary>An AnimatedSprite sub-object (ClueButton/BookButton look theirs up by name) with three frame sprites
+    /// (its hover and attention animations play them); the button's own clickable_area takes the clicks.</summary>
     static AnimatedSprite AddAnimated(string name, Transform parent, float x, float y, float w, float h)
     {
-        return AddSpriteObject<AnimatedSprite>(name, parent, x, y, w, h, false, -1.9f);
+        AnimatedSprite a = AddSpriteObject<AnimatedSprite>(name, parent, x, y, w, h, false, -1.9f);
+        for (int i = 1; i < 3; i++) AddSprite(name + "_frame" + i, a.transform, x, y, w, h, false, -1.9f);
+        return a;
     }
 
     /// <summary>InventoryHUD: seven InventorySlots (MoveInventoryRight counts seven), arrows, header, help text and return area.</summary>
@@ -199,6 +202,18 @@ public static class GamePrefabs
         Blackbar b = AddObject<Blackbar>("Blackbar", parent, 0, 260, -40);
         b.BackgroundSprite = AddSprite("BlackbarBackground", b.transform, 0, 260, Width, 100, false, -40);
         b.TextSprite = AddText("BlackbarText", b.transform, 853, 220, -41);
+    }
+
+    /// <summary>DialogueManager (NPC dialogues): a clickable area above the HUD bar (skips text, or goes to the NPC),
+    /// its DialogueQuestions with buttons Question0..5, the DialogueQuitButton and DialogueSkipperInfo with its Skipper sprite.</summary>
+    static void BuildDialogue(Transform parent)
+    {
+        DialogueManager d = AddSpriteObject<DialogueManager>("DialogueManager", parent, 0, Height, Width, Height - 130, true, -10);
+        DialogueQuestions q = AddObject<DialogueQuestions>("DialogueQuestions", d.transform, 0, 0, -12);
+        for (int i = 0; i < 6; i++) AddButton("Question" + i, q.transform, 60, 640 - i * 60, 500, 50, -12);
+        AddSpriteObject<DialogueQuitButton>("DialogueQuitButton", d.transform, 1560, 900, 100, 50, true, -12);
+        DialogueSkipperInfo skip = AddObject<DialogueSkipperInfo>("DialogueSkipperInfo", d.transform, 0, 0, -12);
+        AddSprite("Skipper", skip.transform, 1500, 300, 150, 40, false, -42);
     }
 
     /// <summary>TasksHUD: its ScreenText sits on the same object.</summary>

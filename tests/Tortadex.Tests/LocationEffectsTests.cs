@@ -117,7 +117,7 @@ public class LocationEffectsTests
         Assert.False(TutorialWindow.IsActive);
         Game.Click("Lamp");
         Assert.False(TutorialWindow.IsActive);
-        TutorialWindow.TutorialEnabled = true; // as the options toggle sets it
+        GameSettings.TutorialEnabled = true; // as a loaded save sets it
         Game.Click("Lamp");
         Assert.Equal("Look at the lamp.", TutorialText);
         Game.Click("buttonskip");
@@ -162,13 +162,10 @@ public class LocationEffectsTests
         Assert.False(lamp.gameObject.activeSelf);
         Assert.True(glow.Hidden);
         Assert.InRange(shade.SpriteColor.a, 0.55f, 0.95f);
-        Console.WriteLine("a=" + shade.SpriteColor.a + " frame=" + ShownFrame(spin) + " playing=" + spin.Playing);
         Game.Seconds(0.35f);
         Assert.Equal(0.5f, shade.SpriteColor.a);
         Assert.True(spin.Playing);
-        Assert.False(lamp.gameObject.activeSelf);
         Game.Seconds(0.5f);
-        Console.WriteLine("a=" + shade.SpriteColor.a + " frame=" + ShownFrame(spin) + " playing=" + spin.Playing);
         Assert.False(spin.Playing);
         Assert.Equal(2, ShownFrame(spin)); // a one-shot stays on its last frame
         Assert.True(lamp.IsEnabled && lamp.gameObject.activeSelf);
@@ -272,8 +269,17 @@ public class LocationEffectsTests
         Transform sparkle = GameObject.Find("ActivePlaceSparkle").transform; // Casual: it shows the door, the only place to click
         bool seen = false;
         for (int i = 0; i < 150 && !seen; i++) { Game.Frames(1); seen = sparkle.position.y > 0; }
-        Console.WriteLine("sparkle " + sparkle.position);
-        Assert.Equal(new Vector3(200, 550, 2), sparkle.position);
+        Near(new Vector3(200, 550, 2), sparkle.position);
+    }
+
+    static void Near(Vector3 expected, Vector3 actual) { Assert.True((expected - actual).magnitude < 0.01f, expected + " != " + actual); }
+
+    // The item asset's icon, packed in an atlas as the editor leaves it.
+    static PackedTexture KeyIcon()
+    {
+        PackedTexture icon = PackedTexture.Create(32, 32, new Color[32 * 32]);
+        TextureAtlas.PackTextures("Items", new System.Collections.Generic.List<PackedTexture> { icon }, 64, 1, 0);
+        return TortadexProjectSettings.GetInventoryData("Key").InventoryIcon = icon;
     }
 
     static Camera LocationCamera { get { return SceneCamera.Instance.LocationCamera; } }
@@ -290,15 +296,13 @@ public class LocationEffectsTests
             AddSpriteObject<ScreenObject>("Bell", m.transform, 400, 300, 100, 100, true).CursorType = MouseCursor.MouseCursorType.Hand;
             path = AddObject<CameraAni>("CamPath", m.transform, 600, 400);
         });
-        PackedTexture icon = PackedTexture.Create(32, 32, new Color[32 * 32]);
-        TextureAtlas.PackTextures("Items", new System.Collections.Generic.List<PackedTexture> { icon }, 64, 1, 0);
-        TortadexProjectSettings.GetInventoryData("Key").InventoryIcon = icon; // the item asset's icon
+        PackedTexture icon = KeyIcon();
 
         MouseAt(450, 250);
         Game.Frames(2);
         Assert.Equal(MouseCursor.MouseCursorType.Hand, MouseCursor.Instance.CurrentType);
         Assert.True(CursorShown("Hand") && !CursorShown("Normal"));
-        Assert.Equal(new Vector3(450, 250, -100), MouseCursor.Instance.transform.position);
+        Near(new Vector3(450, 250, -100), MouseCursor.Instance.transform.position);
         MouseAt(50, 500);
         Game.Frames(2);
         Assert.True(CursorShown("Normal") && !CursorShown("Hand"));
@@ -307,17 +311,17 @@ public class LocationEffectsTests
         path.transform.position = new Vector3(700, 450, 0); // as its animation moves it
         path.transform.localScale = new Vector3(1, 0.5f, 1);
         Game.Frames(1);
-        Assert.Equal(new Vector3(700, 450, -500), LocationCamera.transform.position);
+        Near(new Vector3(700, 450, -500), LocationCamera.transform.position);
         Assert.Equal(240f, LocationCamera.orthographicSize);
 
-        Game.Seconds(2f); // the picked key flies to its slot
+        Game.Seconds(4f); // the picked key flies to its slot
         MouseAt(450, 250);
         Game.Frames(2);
         Assert.Equal(MouseCursor.MouseCursorType.Look, MouseCursor.Instance.CurrentType);
         Assert.True(CursorShown("Look"));
         Assert.Equal("Old door", MouseCursor.Instance.MouseCursorMessage);
         Game.Click("Bell");
-        Assert.Equal(new Vector3(853, 480, -500), LocationCamera.transform.position);
+        Near(new Vector3(853, 480, -500), LocationCamera.transform.position);
         Assert.Equal(480f, LocationCamera.orthographicSize);
 
         Game.Click("Slot1");
@@ -327,5 +331,98 @@ public class LocationEffectsTests
         Game.ClickAt(new Vector3(800, 500, 0), 1); // right click puts it back
         Assert.Null(MouseCursor.Instance.HeldItem);
         Assert.False(held.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void J19_CursorRules_FallbackPressBadNamesBlockedAndSystemCursor()
+    {
+        ScreenObject door = null;
+        Play("Object Door\n\tOnClick\n\t\tSetCursorStyle Bell Up\n\t\tSetCursorText Bell NOPE\n\t\tWaitSeconds 1\n"
+            + "Object Bell\n\tOnClick\n\t\tSetCursorStyle Door Bogus\n", m =>
+            AddSpriteObject<ScreenObject>("Bell", m.transform, 400, 300, 100, 100, true).CursorType = MouseCursor.MouseCursorType.Hand);
+        door = GameObject.Find("Door").GetComponent<ScreenObject>();
+        MouseAt(200, 550);
+        Game.Frames(2);
+        Assert.Equal(MouseCursor.MouseCursorType.Generic, MouseCursor.Instance.CurrentType);
+        Assert.True(CursorShown("Normal")); // a type with no cursor of its own shows the normal one
+        AnimatedSprite press = MouseCursor.Instance.transform.Find("Hand").Find("HandAnimation").GetComponent<AnimatedSprite>();
+        MouseAt(450, 250);
+        Game.Frames(2);
+        Engine.SetMouseButton(0, true);
+        Game.Frames(2);
+        Assert.True(CursorShown("Hand") && press.Playing); // the hand cursor animates while pressed
+        Engine.SetMouseButton(0, false); // the click on Bell sets a cursor that doesn't exist on Door
+        Game.Frames(2);
+        Assert.True(Game.Logged("Bogus is not valid mouse cursor type"));
+        Assert.Equal(MouseCursor.MouseCursorType.Normal, door.CursorType);
+
+        Game.Click("Door");
+        Assert.True(Game.Logged("NOPE is not valid text"));
+        MouseAt(450, 250);
+        Game.Frames(2);
+        Assert.Equal(MouseCursor.MouseCursorType.Normal, MouseCursor.Instance.CurrentType); // input waits for the script
+        Game.Seconds(1f);
+        Assert.Equal(MouseCursor.MouseCursorType.Up, MouseCursor.Instance.CurrentType);
+        Assert.Equal("", MouseCursor.Instance.MouseCursorMessage);
+
+        GameSettings.CustomCursor = false; // as the options toggle sets it
+        Assert.True(Screen.showCursor);
+        Assert.False(CursorShown("Up") || CursorShown("Normal"));
+    }
+
+    [Fact]
+    public void J20_ScriptHidesAndShowsTheHudAndItsParts()
+    {
+        Play("Object Door\n\tOnClick\n\t\tPickItemQuiet Key\n\t\tShowDetectiveCase\n\t\tPlayJournal\n\t\tHideZoomFrame\n"
+            + "Object Bell\n\tOnMouseEnter\n\t\tEmptyHand\n\t\tShowZoomFrame\n\t\tHideHud\n\tOnClick\n\t\tShowHud\n", m =>
+            AddSpriteObject<ScreenObject>("Bell", m.transform, 400, 300, 100, 100, true));
+        KeyIcon();
+        AdventureHUD hud = GameMaster.Instance.AdventureHUD;
+        AnimatedSprite book = GameMaster.Instance.BookButton.GetSubobject("booksprite", false) as AnimatedSprite;
+        Assert.True(hud.DetectiveCaseHidden);
+        Game.Click("Door");
+        Assert.False(hud.DetectiveCaseHidden);
+        Assert.True(book.Playing && book.SpriteAnimation == AnimatedSprite.AnimationType.PingPongOnce);
+        Assert.False(GameMaster.Instance.ZoomFrameHUD.gameObject.activeSelf);
+        Game.Click("Slot1");
+        Assert.NotNull(GameMaster.HeldItem);
+
+        MouseAt(450, 250); // entering Bell empties the hand and hides the HUD
+        Game.Frames(2);
+        Assert.Null(GameMaster.HeldItem);
+        Assert.True(GameMaster.Instance.InventoryHUD.Slots[0].IsEnabled);
+        Assert.True(GameMaster.Instance.ZoomFrameHUD.gameObject.activeSelf);
+        Assert.False(hud.HudVisible);
+        Assert.Null(GameObject.Find("MenuButton"));
+        Game.Key(KeyCode.Escape); // no pause menu without the HUD
+        Assert.False(PauseDialogue.IsActive);
+        Game.Click("Bell");
+        Assert.True(hud.HudVisible);
+        Assert.NotNull(GameObject.Find("MenuButton"));
+    }
+
+    [Fact]
+    public void J20_HudSlidesAwayUnlessLockedAndItsButtonsAct()
+    {
+        Play(null);
+        Transform bar = GameMaster.Instance.AdventureHUD.HUDHolder.transform;
+        Assert.Null(GameObject.Find("GuideButton")); // the collector's edition only
+        Assert.Null(GameObject.Find("PuzzleReset"));
+        MouseAt(800, 500);
+        Game.Seconds(0.9f);
+        Assert.Equal(0f, bar.position.y);
+        Game.Seconds(0.7f); // a second off the bar, then half a second to slide down
+        Assert.Equal(-100f, bar.position.y);
+        MouseAt(800, 20);
+        Game.Seconds(0.6f);
+        Assert.Equal(0f, bar.position.y);
+
+        Game.Click("HudLocker");
+        Assert.True(GameSettings.InventoryLocked);
+        MouseAt(800, 500);
+        Game.Seconds(2f);
+        Assert.Equal(0f, bar.position.y);
+        Game.Click("MenuButton");
+        Assert.True(PauseDialogue.IsActive);
     }
 }

@@ -4,7 +4,6 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 using static Builders;
-using Sprite = global::Sprite;
 
 // Location play, part 1 (J10-J15): point and click, walking, picking, the inventory bar, item scenes, zooms.
 // Levels are built as their scenes hold them; the items, clue and texts come from Data/Location/Resources.
@@ -163,7 +162,7 @@ public class LocationPlayTests
         });
         GM.AdventureHUD.HudLocked = true;
         Game.Click("Key");
-        Assert.False(GameObject.Find("Key") != null);
+        Assert.Null(GameObject.Find("Key"));
         Assert.True(GameMaster.HasItem("key"));
         InventorySlot slot = GM.InventoryHUD.Slots[0];
         Assert.Equal("key", slot.CurrentItem.ItemID);

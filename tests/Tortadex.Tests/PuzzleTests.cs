@@ -63,7 +63,7 @@ public class PuzzleTests
         Game.Reset();
         GameSettings.Difficulty = GameSettings.DifficultyType.Normal;
         PuzzleCypher c = null;
-        string script = "Object Lever\n\tOnClick\n\t\tStartPuzzle Cypher\n\t\tPuzzleHelp Cypher HELP_CYPHER\n"
+        string script = "Object Lever\n\tOnClick\n\t\tStartPuzzle Cypher\n\t\tPuzzleHelp Cypher HELP_CYPHER\n\tOnNever\n\t\tStartPuzzle Lever\n"
             + Logs("Cypher", "OnPuzzleStart", "OnPuzzleReset", "OnWin");
         Game.Location("Vault", script, s =>
         {
@@ -72,6 +72,7 @@ public class PuzzleTests
             AddSpriteObject<ScreenObject>("Lever", s.transform, 100, 700, 100, 200, true);
         });
         Wait();
+        Assert.True(Game.Logged("Couldn't find target for puzzle control Lever")); // not a puzzle
         Assert.False(c.Running);
         Game.Click("Lever");
         GameMaster gm = GameMaster.Instance;
@@ -103,6 +104,7 @@ public class PuzzleTests
         Assert.Equal(1, Count("TMP:Cypher.OnWin"));
         Assert.False(gm.AdventureHUD.PuzzleReset.IsEnabled || gm.AdventureHUD.Hint.PuzzleMode);
         Assert.Equal(InventoryHUD.HudType.Adventure, gm.InventoryHUD.Type);
+        Assert.Null(gm.InventoryHUD.HelpText.LocalizedTextID);
 
         // a finished puzzle loads in its solved state and does not start again
         Reload("Vault");
@@ -176,6 +178,9 @@ public class PuzzleTests
         Assert.Equal(0, a.RotationIndex);
         Assert.Equal(3, b.RotationIndex);
         Assert.False(r.Finished);
+        Reload("Clock"); // the turned sides are saved and put back on load
+        Assert.Equal(3, b.RotationIndex);
+        Assert.False(r.Finished);
         Game.Click("B");
         Wait();
         Assert.True(r.Finished);
@@ -231,13 +236,42 @@ public class PuzzleTests
         Game.Click("Sun");
         Assert.Equal("PAIRS_DAY", Blackbar.Text);
         Assert.True(sun.Found && moon.Found && !sun.FoundSprite.Hidden);
-        Assert.False(p.Finished);
+        Reload("Altar"); // found items are saved
+        Assert.True(sun.Found && moon.Found && !fire.Found);
+        Assert.False(p.Finished || p.FinalItem.IsEnabled);
         Game.Click("Fire");
         Game.Click("Water");
         Assert.True(p.Finished && fire.Found && water.Found);
         Assert.Equal("PAIRS_STEAM", Blackbar.Text);
         Assert.True(p.FinalItem.IsEnabled);
         Assert.Equal(1, Count("TMP:Pairs.OnWin"));
+    }
+
+    // A slider level: its points (sprites named prefix + ID) and the lines between the points named by pairs of IDs.
+    static PuzzleSlider Slider(Transform parent, string name, string prefix, Dictionary<string, PuzzleSliderPoint> pts, List<PuzzleSliderLine> lines,
+        string[] pairs, params (string id, int x, int y)[] points)
+    {
+        PuzzleSlider sl = AddObject<PuzzleSlider>(name, parent);
+        sl.LineActivatedSound = new[] { Clip("Line") };
+        sl.InvalidMoveSound = new[] { Clip("Invalid") };
+        sl.Handle = AddSpriteObject<PuzzleSliderHandle>(name + "Handle", sl.transform, 0, 0, 20, 20, false, 1);
+        foreach (var (id, x, y) in points)
+        {
+            Sprite spr = AddSprite(prefix + id, sl.transform, x - 20, y + 20, 40, 40, true, 5);
+            pts[prefix + id] = spr.gameObject.AddComponent<PuzzleSliderPoint>();
+            pts[prefix + id].ID = id;
+        }
+        foreach (string ab in pairs)
+        {
+            PuzzleSliderLine l = Node(prefix + "L" + ab, sl.transform).AddComponent<PuzzleSliderLine>();
+            l.ID = ab;
+            l.Point1 = pts[prefix + ab.Substring(0, 2)];
+            l.Point2 = pts[prefix + ab.Substring(2)];
+            l.Point1.Lines.Add(l);
+            l.Point2.Lines.Add(l);
+            lines.Add(l);
+        }
+        return sl;
     }
 
     [Fact]
@@ -250,41 +284,24 @@ public class PuzzleTests
         var lines = new List<PuzzleSliderLine>();
         Game.Location("Star", Logs("Slider", "OnFail", "OnPuzzleReset", "OnWin"), s =>
         {
-            sl = AddObject<PuzzleSlider>("Slider", s.transform);
-            sl.LineActivatedSound = new[] { Clip("Line") };
-            sl.InvalidMoveSound = new[] { Clip("Invalid") };
-            sl.Handle = AddSpriteObject<PuzzleSliderHandle>("Handle", sl.transform, 0, 0, 20, 20, false, 1);
+            lines.Clear();
             // 05 above 01; 01-02-03-04 a straight run; a triangle 02-06-07 below 02
-            foreach (var (id, x, y) in new[] { ("05", 100, 700), ("01", 100, 500), ("02", 300, 500), ("03", 500, 500), ("04", 700, 500), ("06", 250, 300), ("07", 350, 300) })
-            {
-                Sprite spr = AddSprite("P" + id, sl.transform, x - 20, y + 20, 40, 40, true, 5);
-                pts[id] = spr.gameObject.AddComponent<PuzzleSliderPoint>();
-                pts[id].ID = id;
-            }
-            foreach (string ab in new[] { "0501", "0102", "0203", "0304", "0206", "0607", "0702" })
-            {
-                PuzzleSliderLine l = Node("L" + ab, sl.transform).AddComponent<PuzzleSliderLine>();
-                l.ID = ab;
-                l.Point1 = pts[ab.Substring(0, 2)];
-                l.Point2 = pts[ab.Substring(2)];
-                l.Point1.Lines.Add(l);
-                l.Point2.Lines.Add(l);
-                lines.Add(l);
-            }
-            pts["02"].Connections.Add(new PuzzleSliderPoint.PuzzleSliderLineConnection { Line1 = lines[1], Line2 = lines[2] });
-            pts["03"].Connections.Add(new PuzzleSliderPoint.PuzzleSliderLineConnection { Line1 = lines[2], Line2 = lines[3] });
-            sl.StartingPoint = pts["05"];
+            sl = Slider(s.transform, "Slider", "P", pts, lines, new[] { "0501", "0102", "0203", "0304", "0206", "0607", "0702" },
+                ("05", 100, 700), ("01", 100, 500), ("02", 300, 500), ("03", 500, 500), ("04", 700, 500), ("06", 250, 300), ("07", 350, 300));
+            pts["P02"].Connections.Add(new PuzzleSliderPoint.PuzzleSliderLineConnection { Line1 = lines[1], Line2 = lines[2] });
+            pts["P03"].Connections.Add(new PuzzleSliderPoint.PuzzleSliderLineConnection { Line1 = lines[2], Line2 = lines[3] });
+            sl.StartingPoint = pts["P05"];
         });
         Wait();
-        Assert.Equal(pts["05"].Position, sl.Handle.Position);
+        Assert.Equal(pts["P05"].Position, sl.Handle.Position);
         Game.Click("P03"); // no line from 05 leads there
         Assert.Equal(1, Count("Playing sound Invalid"));
-        Assert.Same(pts["05"], sl.currentPoint);
+        Assert.Same(pts["P05"], sl.currentPoint);
 
         Game.Click("P01");
         Game.Click("P02");
         Game.Click("P04"); // over 03 to 04, where no line is left while the triangle is
-        Assert.Equal(pts["04"].Position, sl.Handle.Position);
+        Assert.Equal(pts["P04"].Position, sl.Handle.Position);
         Assert.True(lines.Take(4).All(l => l.Activated) && !lines[4].Activated);
         Assert.True(sl.Failed);
         Assert.Equal(1, Count("TMP:Slider.OnFail"));
@@ -292,9 +309,14 @@ public class PuzzleTests
         Game.Click("PuzzleReset");
         Assert.True(Game.Logged("TMP:Slider.OnPuzzleReset"));
         Assert.False(sl.Failed || lines.Any(l => l.Activated));
-        Assert.Equal(pts["05"].Position, sl.Handle.Position);
+        Assert.Equal(pts["P05"].Position, sl.Handle.Position);
 
-        foreach (string id in new[] { "01", "02", "06", "07", "02" }) Game.Click("P" + id);
+        Game.Click("P01");
+        Game.Click("P02");
+        Reload("Star"); // the drawn lines and the point are saved
+        Assert.Same(pts["P02"], sl.currentPoint);
+        Assert.True(lines[0].Activated && lines[1].Activated && !lines[2].Activated);
+        foreach (string id in new[] { "06", "07", "02" }) Game.Click("P" + id);
         Assert.False(sl.Finished);
         Game.Click("P04"); // the last two lines in one straight run
         Assert.True(sl.Finished);
@@ -395,6 +417,8 @@ public class PuzzleTests
         At(305, 695);
         Assert.True(plate.IsPlaced);
         Assert.Equal(new Vector3(300, 700, 50), plate.transform.position);
+        Reload("Clockwork"); // placed pieces are saved
+        Assert.True(plate.IsPlaced && !gear.IsPlaced);
         Assert.Equal(1, asm.PlacedCount);
 
         Game.Click("Gear");
@@ -449,7 +473,7 @@ public class PuzzleTests
             g.UnlockedSprite = AddSprite("Unlocked", g.transform, 800, 900, 100, 100, false, 10);
             g.PieceConnectedSound = Clip("Connected");
             left = Wheel(g.transform, "Left", 200, R, N, N, B, N, N);
-            PuzzleGateLockPart right = Wheel(g.transform, "Right", 700, N, B, R, N, N, B);
+            PuzzleGateLockPart right = Wheel(g.transform, "Right", 1200, N, B, R, N, N, B); // not under the tutorial window
             red = Lamp(g.transform, "RedLamp", 500, left, right, 0);
             blue = Lamp(g.transform, "BlueLamp", 600, left, right, 3);
         });
@@ -467,6 +491,8 @@ public class PuzzleTests
         Assert.True(blue.Activated && !red.Activated);
         Assert.Equal(1, Count("Playing sound Connected"));
         Assert.False(g.Finished || g.LockedSprite.Hidden);
+        Reload("Gate"); // the turns are saved
+        Assert.True(blue.Activated && !red.Activated);
         Game.Click("Right");
         Wait();
         Assert.True(red.Activated && blue.Activated && g.Finished);
@@ -475,71 +501,37 @@ public class PuzzleTests
     }
 
     [Fact]
-    public void ScratchSaves()
+    public void SliderFreeStartFollowsTheMouseUntilAPointAndAWinStartsTheNextLevel()
     {
         Game.Reset();
-        PuzzlePairs p = null;
-        PuzzlePairsItem sun = null, moon = null;
-        Game.Location("Altar", Logs("Pairs", "OnWin"), s =>
+        PuzzleSlider one = null, two = null;
+        var pts = new Dictionary<string, PuzzleSliderPoint>();
+        var lines = new List<PuzzleSliderLine>();
+        Game.Location("Stars", Logs("One", "OnPuzzleStart", "OnWin") + Logs("Two", "OnPuzzleStart", "OnWin"), s =>
         {
-            p = AddObject<PuzzlePairs>("Pairs", s.transform);
-            p.FinalItem = AddSpriteObject<ScreenObject>("Amulet", s.transform, 800, 300, 100, 100, false);
-            sun = Item(p.transform, "Sun", 100);
-            moon = Item(p.transform, "Moon", 300);
-            var fire = Item(p.transform, "Fire", 500);
-            var water = Item(p.transform, "Water", 700);
-            sun.OppositeItem = moon; fire.OppositeItem = water;
-            sun.FoundTextID = "X"; fire.FoundTextID = "Y";
+            one = Slider(s.transform, "One", "A", pts, lines, new[] { "0102" }, ("01", 100, 500), ("02", 300, 500));
+            one.UseFreeStartPosition = true;
+            one.FreeStartPosition = Node("FreeStart", one.transform, 900, 200).transform;
+            two = Slider(s.transform, "Two", "B", pts, lines, new[] { "0102" }, ("01", 100, 800), ("02", 300, 800));
+            two.AutoStart = false;
+            two.IsEnabled = false;
+            one.NextLevel = two;
         });
         Wait();
-        Game.Click("Sun"); Game.Click("Moon");
-        Reload("Altar");
-        Console.WriteLine("PAIRS sun " + sun.Found + " moon " + moon.Found + " running " + p.Running + " final " + p.FinalItem.IsEnabled);
-        Game.Click("Fire"); Game.Click("Water");
-        Console.WriteLine("PAIRS fin " + p.Finished + " final " + p.FinalItem.IsEnabled);
-
-        Game.Reset();
-        PuzzleAssembler asm = null;
-        PuzzleAssemblerPiece plate = null, gear = null;
-        Game.Location("Clockwork", Logs("Assembler", "OnWin"), s =>
-        {
-            asm = AddObject<PuzzleAssembler>("Assembler", s.transform);
-            asm.Collider = AddSprite("Board", asm.transform, 0, 960, 1706, 830, true, 80);
-            plate = Shard(asm.transform, "Plate", 1000, 0, 300, 0);
-            gear = Shard(asm.transform, "Gear", 1300, 0, 500, 0);
-        });
-        Wait();
-        Game.Click("Plate"); At(305, 695);
-        Reload("Clockwork");
-        Console.WriteLine("ASM plate " + plate.IsPlaced + " " + plate.transform.position + " count " + asm.PlacedCount + " gear " + gear.IsPlaced);
-        Game.Seconds(0.3f); Game.Click("Gear"); At(505, 695);
-        Console.WriteLine("ASM fin " + asm.Finished + " count " + asm.PlacedCount);
+        Game.ClickAt(new Vector3(600, 300, 0)); // nothing there: the handle follows the mouse
+        Assert.Equal(new Vector2(600, 300), one.Handle.Position);
+        Assert.Null(one.currentPoint);
+        Game.Click("A02"); // the first point is where the stroke starts
+        Assert.Same(pts["A02"], one.currentPoint);
+        Assert.False(lines[0].Activated);
+        Game.Seconds(3);
+        Game.Click("A01");
+        Assert.True(one.Finished);
+        Assert.True(two.IsEnabled && two.Running && !one.IsEnabled);
+        Assert.InRange(GameMaster.Instance.SkipTimer, 3, 5); // the skip timer goes on
+        Assert.Equal(pts["B01"].Position, two.Handle.Position);
+        Game.Click("B02");
+        Assert.True(two.Finished);
+        Assert.Equal(1, Count("TMP:Two.OnWin"));
     }
-    [Fact]
-    public void ScratchGate()
-    {
-
-        Game.Reset();
-        var N = PuzzleGateLockPart.CableType.None;
-        var R = PuzzleGateLockPart.CableType.Red;
-        PuzzleGateLock g = null; PuzzleGateLockPart right = null;
-        Game.Location("Gate", Logs("Gate", "OnWin"), s =>
-        {
-            g = AddObject<PuzzleGateLock>("Gate", s.transform);
-            g.LockedSprite = AddSprite("Locked", g.transform, 800, 900, 100, 100, false, 10);
-            g.UnlockedSprite = AddSprite("Unlocked", g.transform, 800, 900, 100, 100, false, 10);
-            var left = Wheel(g.transform, "Left", 200, R, N, N, N, N, N);
-            right = Wheel(g.transform, "Right", 700, N, N, R, N, N, N);
-            Lamp(g.transform, "RedLamp", 500, left, right, 0);
-        });
-        Wait();
-        Game.Click("Right"); Wait();
-        Reload("Gate");
-        Console.WriteLine(System.IO.File.ReadAllText(GameMaster.SaveFileName));
-        Console.WriteLine("GATE right " + right.transform.localEulerAngles + " fin " + g.Finished);
-        Game.Click("Right"); Wait();
-        Console.WriteLine("GATE fin " + g.Finished);
-        foreach (var l in Game.Log) Console.WriteLine("LOG " + l);
-    }
-
 }

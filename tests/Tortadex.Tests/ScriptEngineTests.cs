@@ -2,6 +2,7 @@
 // level's objects, events fired by clicks through the GameMaster, run by the VM frame by frame.
 using System;
 using System.Linq;
+using System.Xml.Linq;
 using GameCommands;
 using UnityEngine;
 using Xunit;
@@ -12,7 +13,7 @@ public class ScriptEngineTests
     // The script is written with 4 spaces for a tab.
     static ScreenMaster Room(string script)
     {
-        ScreenMaster room = Game.Location("Room", script.Replace("    ", "\t"), s =>
+        ScreenMaster room = Game.Location("Room", script == null ? null : script.Replace("    ", "\t"), s =>
         {
             Builders.AddSpriteObject<ScreenObject>("Door", s.transform, 100, 800, 200, 300, true);
             Builders.AddSpriteObject<ScreenObject>("Lamp", s.transform, 600, 800, 200, 300, true);
@@ -22,6 +23,8 @@ public class ScriptEngineTests
         Game.Seconds(1); // input is held for 0.5 s after a scene loads
         return room;
     }
+
+    static readonly string Data = Game.Data("ScriptEngine"); // items key, rope, wire; triggers DLGTutorial, Lit
 
     static T Obj<T>(string name) where T : Component
     {
@@ -41,7 +44,7 @@ public class ScriptEngineTests
     [Fact]
     public void LocationScriptCompilesOntoItsObjects()
     {
-        Game.Reset();
+        Game.Reset(Data);
         Room(@"
 // the door
 Object Door
@@ -106,8 +109,8 @@ NPC Guard
     [Fact]
     public void BadScriptsAreRefusedWithTheirLine()
     {
-        Game.Reset();
-        ScreenMaster room = Room("");
+        Game.Reset(Data);
+        ScreenMaster room = Room(null);
         Action<string, string> refused = (script, message) =>
         {
             room.ScreenScript = new TextAsset(script.Replace("    ", "\t"));
@@ -123,11 +126,17 @@ NPC Guard
         refused("Object Door\n    OnClick\n        else\n            Log y", "Else without if on line 2");
         refused("Object Door\n    OnClick\n        Object Lamp", "Can't define object inside event, line 2");
         refused("Object Door\n    OnClick\n        Undefined 1", "Can't locate custom event Undefined in object script Room\\Door");
+
+        // Checked after the last line, but reported with the command's own line.
+        room.ScreenScript = new TextAsset("Object Door\n\tOnClick\n\t\tSetState Lamp Ajar\n\t\tLog x\nObject Lamp");
+        room.CompileScripts();
+        Assert.True(Game.Logged("object Lamp doesn't contain state Ajar - line 2"));
     }
+
     [Fact]
     public void ClickedEventRunsInOrderWaitsAndLocksInput()
     {
-        Game.Reset();
+        Game.Reset(Data);
         Room(@"
 Object Door
     State Closed
@@ -159,15 +168,40 @@ Object Lamp
     }
 
     [Fact]
+    public void WaitsResumeOnLaterTicks()
+    {
+        Game.Reset(Data);
+        Room(@"
+Object Door
+    OnClick
+        Log ""a""
+        WaitFrame
+        Log ""b""
+        PickItem key
+        WaitPicking
+        Log ""c""
+");
+        Obj<ScreenObject>("Door").CustomScript.FireEvent("OnClick");
+        Assert.Equal(new[] { "a" }, Said());
+        Game.Frames(1);
+        Assert.Equal(new[] { "a", "b" }, Said());
+        Assert.True(PickedItemAnimation.IsPlaying);
+        Assert.True(VM.PendingBlockingAction);
+        Game.Seconds(3);
+        Assert.Equal(new[] { "a", "b", "c" }, Said());
+        Assert.True(GameMaster.HasItem("key"));
+    }
+
+    [Fact]
     public void ItemUseAndCustomEventsGetTheirParameters()
     {
-        Game.Reset();
+        Game.Reset(Data);
         Room(@"
 Object Door
     OnItemUse
-        Key
+        key
             Log ""unlocked""
-        Rope, Wire
+        rope, wire
             Log ""tied""
         default
             Log ""no""
@@ -187,9 +221,9 @@ Object Door
                 Log ""who?""
 ");
         ScreenObject door = Obj<ScreenObject>("Door");
-        door.OnItemUse("Key");
-        door.OnItemUse("Wire");
-        door.OnItemUse("Hammer");
+        door.OnItemUse("key");
+        door.OnItemUse("wire");
+        door.OnItemUse("hammer");
         Game.Click("Door");
         Assert.Equal(new[] { "unlocked", "tied", "no", "hi Anna", "HI", "who?" }, Said());
     }
@@ -197,7 +231,7 @@ Object Door
     [Fact]
     public void ReturnAnswersQueriesAndEndsTheEvent()
     {
-        Game.Reset();
+        Game.Reset(Data);
         Room(@"
 NPC Guard
     Ask $what
@@ -236,7 +270,7 @@ NPC Guard
     [Fact]
     public void SetStateResetStateAndTriggersDriveTheScript()
     {
-        Game.Reset();
+        Game.Reset(Data);
         Room(@"
 Object Lamp
     State Off
@@ -273,7 +307,7 @@ Object Door
     [Fact]
     public void ScriptStateIsSavedAndLoadedWithItsObject()
     {
-        Game.Reset();
+        Game.Reset(Data);
         string script = @"
 Object Door
     State Closed
@@ -289,7 +323,8 @@ Object Door
         Game.Click("Door");
         GameMaster.LoadScene("Room");
         Game.Seconds(3);
-        Console.WriteLine(System.IO.File.ReadAllText(GameMaster.SaveFileName));
+        XElement saved = XDocument.Load(GameMaster.SaveFileName).Descendants("SCENE_Room_Door").Single();
+        Assert.Equal("Open", saved.Element("Script").Element("Door").Element("CurrentState").Value);
         Assert.Equal(new[] { "closed", "open", "open" }, Said());
         Assert.Equal("Open", Obj<ScreenObject>("Door").CurrentState);
     }

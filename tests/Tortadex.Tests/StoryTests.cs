@@ -23,11 +23,9 @@ public class StoryTests
         return s;
     }
 
-    static ScreenMaster Office(string script, Action<ScreenMaster> content)
-    {
-        Game.Reset(Game.Data("Story"));
-        return Level("Office", script, content);
-    }
+    static readonly string Data = Game.Data("Story");
+
+    static ScreenMaster Office(string script, Action<ScreenMaster> content) { return Level("Office", script, content); }
 
     static ScreenObject Thing(ScreenMaster s, string name, float x, float y = 700)
     {
@@ -59,6 +57,7 @@ public class StoryTests
     [Fact]
     public void TaskIsAnnouncedListedAndFinished()
     {
+        Game.Reset(Data);
         Office("Object Phone\n\tOnClick\n\t\tAddTask Call\nObject Desk\n\tOnClick\n\t\tFinishTask Call\n", s =>
         {
             Thing(s, "Phone", 100);
@@ -81,6 +80,7 @@ public class StoryTests
     [Fact]
     public void TasksQueueOnceEachAndListInOrder()
     {
+        Game.Reset(Data);
         Office("Object Phone\n\tOnClick\n\t\tAddTask Call\n\t\tAddTask Pay\n\t\tAddTask Call\n\t\tFinishTask Lunch\n", s =>
         {
             Thing(s, "Phone", 100);
@@ -101,6 +101,7 @@ public class StoryTests
     [Fact]
     public void DiaryEntryFliesToBookAndPagesTurn()
     {
+        Game.Reset(Data);
         Office("Object Letter\n\tOnClick\n\t\tAddDiary D1\nObject Photo\n\tOnClick\n\t\tAddDiaryCenterScreen D2\n"
             + "Object Card\n\tOnClick\n\t\tAddDiary D3\n", s =>
         {
@@ -182,6 +183,7 @@ public class StoryTests
     [Fact]
     public void ClueBoardFillsAndFinishes()
     {
+        Game.Reset(Data);
         Office("Object Note\n\tOnClick\n\t\tSetChapter Chapter1\n\t\tAddClue Ticket\n\t\tAddClue Glove\n", s => Thing(s, "Note", 100));
         RegisterBoard();
         Game.Click("Note");
@@ -217,6 +219,7 @@ public class StoryTests
     [Fact]
     public void CluesThatAreHiddenMisplacedOrWithoutBoard()
     {
+        Game.Reset(Data);
         Office("Object Note\n\tOnClick\n\t\tSetChapter Chapter2\n\t\tAddClue Motive\n\t\tAddClue Glove\n\t\tPlaceClue Ticket\n", s => Thing(s, "Note", 100));
         RegisterBoard();
         Game.Click("Note");
@@ -245,6 +248,7 @@ public class StoryTests
     [Fact]
     public void HintRechargesPointsAtTheActionAndIsSaved()
     {
+        Game.Reset(Data);
         Office(HintScript, HintOffice);
         Game.Seconds(9); // 10 s of 20 (Casual): red light, a click does nothing
         Assert.True(Shown("light_red") && !Shown("light_green"));
@@ -268,7 +272,7 @@ public class StoryTests
         Assert.False(Hints.HintManager.Instance.FindActionByID("RingBell").WasUsed);
 
         string saves = Application.persistentDataPath; // start again on the same save: the used hint is loaded
-        Game.Reset(Game.Data("Story"));
+        Game.Reset(Data);
         Application.persistentDataPath = saves;
         Level("Office", HintScript, HintOffice);
         Assert.True(Hints.HintManager.Instance.FindActionByID("RingBell").WasUsed);
@@ -277,6 +281,7 @@ public class StoryTests
     [Fact]
     public void HintFallsBackToZoomItemWalkAndClueButton()
     {
+        Game.Reset(Data);
         Office(HintScript, HintOffice);
         Game.Click("Bell");
         Game.Seconds(20);
@@ -305,6 +310,7 @@ public class StoryTests
     [Fact]
     public void ChapterShowsBannerAndFanfare()
     {
+        Game.Reset(Data);
         Office("Object Sign\n\tOnClick\n\t\tSetChapter Chapter1 CHAPTER_Chapter1\nObject Back\n\tOnClick\n\t\tSetChapter Prologue\n"
             + "Object Bad\n\tOnClick\n\t\tSetChapter Epilogue CHAPTER_Chapter1\n", s =>
         {
@@ -384,6 +390,7 @@ public class StoryTests
     [Fact]
     public void MapShowsVisitedCurrentAndHintedLocationsAndTravels()
     {
+        Game.Reset(Data);
         TwoLocations(null);
         Game.Click("MapButton");
         Game.Seconds(2);
@@ -403,6 +410,7 @@ public class StoryTests
     [Fact]
     public void MapLocksAreAnnouncedAndKept()
     {
+        Game.Reset(Data);
         TwoLocations("Object Lock\n\tOnClick\n\t\tLockLocation Office\n\t\tLockMap Block1\n\t\tLockFastTravel\n"
             + "Object Unlock\n\tOnClick\n\t\tUnlockFastTravel\n");
         Game.Click("Lock");

@@ -208,7 +208,7 @@ public class AnimatedCharacter : MonoBehaviour
 		}
 		
 		timer -= Time.deltaTime;
-		if (Emotion == EmotionState.Nervous && timer < 0)
+		if (Emotion == EmotionState.Nervous && timer < 0 && Eyes != null)
 		{			
 			if (Eyes.CurrentState == EyeAnimator.EyeState.Left)
 			{

@@ -14,6 +14,7 @@ namespace GameCommands
         public bool DoReset;
 		
         protected String targetID; 
+        protected int line; // the command's line: PostCompile runs after the last line
 
         public void TestExecute()
         {
@@ -74,6 +75,7 @@ namespace GameCommands
 					Debug.LogError("Wrong number of parameters for SetState!");
 			}
 			
+            line = cc.currentLineIndex;
             cc.AddPostCompileTask(this);
         }
 		public override void PostCompile (Compiler cc, ScreenObject scrObject, object codeContext)
@@ -81,10 +83,10 @@ namespace GameCommands
 			Target = cc.FindSceneObject<ScreenObject>(this.targetID);
 			if(Target == null)
 			{
-				Debug.LogError("Compilation failed, can't find object " + this.targetID + " on line " + cc.currentLineIndex);
+				Debug.LogError("Compilation failed, can't find object " + this.targetID + " on line " + line);
 			}
 			else if(!this.DoReset && !Target.HasState(State))
-				Debug.LogWarning("WARNING, object " + this.targetID + " doesn't contain state " + State + " - line " + cc.currentLineIndex);
+				Debug.LogWarning("WARNING, object " + this.targetID + " doesn't contain state " + State + " - line " + line);
             base.PostCompile(cc,scrObject,codeContext);
         }
     }

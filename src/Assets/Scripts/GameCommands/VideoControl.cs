@@ -67,6 +67,7 @@ namespace GameCommands
                 return false;
             }
             FSMoviePlayer.BlackBackground = false;
+            playing = false;
             return true;
         }
 

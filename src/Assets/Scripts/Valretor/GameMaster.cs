@@ -1272,9 +1272,9 @@ public class GameMaster : MonoBehaviour
         if (Instance == null)
             return;
 
-        Instance.currentItemScene = null;
         if (doSave)
             UpdateSaveGame();
+        Instance.currentItemScene = null;
 
         CloseZoom();
         ClosePuzzle();
@@ -1439,7 +1439,7 @@ public class GameMaster : MonoBehaviour
                 pos, false,
                 (PickedItemAnimation x) =>
                 {
-                    if (hiddenSlots.ContainsKey(x))
+                    if (x != null && hiddenSlots.ContainsKey(x))
                     {
                         InventoryHUD.UnHideItem(hiddenSlots[x]);
                         hiddenSlots.Remove(x);
@@ -1654,6 +1654,7 @@ public class GameMaster : MonoBehaviour
             else
             {
                 PlaySound(ItemInventorySound);
+                if (SlotForHeldItem != null && HeldItem != null && SlotForHeldItem.CurrentItem == HeldItem) SlotForHeldItem.IsEnabled = true; // the item held before goes back
                 HeldItem = item;
                 MouseCursor.Instance.HeldItem = item.ItemTexture;
                 slot.IsEnabled = false;

@@ -537,7 +537,7 @@ public class NPC : ScreenObject
         if (DialogueManager.CurrentNPC != this)
         {
             Debug.Log("not current!");
-            Dialogue(false);
+            Dialogue(true);
         }
         DialogueManager.Say(message, voiceID);
 
@@ -558,7 +558,7 @@ public class NPC : ScreenObject
         if (DialogueManager.CurrentNPC != this)
         {
             Debug.Log("not current!");
-            Dialogue(false);
+            Dialogue(true);
         }
         DialogueManager.PCSay(message, voiceID);
     }
