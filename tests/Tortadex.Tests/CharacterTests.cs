@@ -1,6 +1,7 @@
 // J27 (NPC dialogue) and J28 (character faces): the NPC Guard in a location with its script, talked to by
 // mouse and keys through the GameMaster prefab's DialogueManager, its questions, quit button and the Blackbar.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -12,7 +13,7 @@ public class CharacterTests
     // (AnimatedCharacter with eyes and mouth, a prefab asset); the object Lever. 4 spaces in the script are a tab.
     static NPC Room(string script, bool face = false)
     {
-        if (face) Engine.RegisterPrefab("Characters/GuardFace", Face);
+        if (face) Engine.RegisterPrefab("Characters/GuardFace", () => Face(true));
         Game.Location("Room", script.Replace("    ", "\t"), s =>
         {
             NPC npc = Builders.AddSpriteObject<NPC>("Guard", s.transform, 1100, 800, 200, 400, true);
@@ -26,11 +27,6 @@ public class CharacterTests
     }
 
     // One object per state, in enum order, as EyeAnimator and MouthAnimator want them; closed eyes apart.
-    static GameObject Face()
-    {
-        return Face(true);
-    }
-
     static GameObject Face(bool withEyes)
     {
         GameObject face = new GameObject("GuardFace");
@@ -102,8 +98,6 @@ NPC Guard
                 PCSay ""Who are you?""
                 Say GUARD_Name
                 return 1
-            default
-                return 0
     OnDialogueQuit
         Log ""bye""
 ";
@@ -172,7 +166,7 @@ NPC Guard
         Assert.Equal("Angry", Shown(face.Eyes));
 
         // the 2 s voice-over moves the mouth between O and closed, then it rests closed; the text stays
-        var mouth = new System.Collections.Generic.HashSet<string>();
+        var mouth = new HashSet<string>();
         for (int i = 0; i < 60; i++) { Game.Frames(1); mouth.Add(Shown(face.Mouth)); }
         Assert.Equal(new[] { "Close", "O" }, mouth.OrderBy(m => m));
         Game.Seconds(1.5f);
@@ -189,7 +183,7 @@ NPC Guard
         Assert.Equal("Emotion", Shown(face.Eyes));
         Assert.Equal("Smile", Shown(face.Mouth));
 
-        // a blink closes the eyes for a moment
+        // a blink (the model's animation calls it; nothing in the scripts does) closes the eyes for a moment
         face.Blink();
         Assert.Equal("Closed", Shown(face.Eyes));
         Game.Seconds(0.2f);
@@ -197,7 +191,7 @@ NPC Guard
 
         // nervous eyes look left and right in turn
         ClickDialogue();
-        var eyes = new System.Collections.Generic.HashSet<string>();
+        var eyes = new HashSet<string>();
         for (int i = 0; i < 300; i++) { Game.Frames(1); eyes.Add(Shown(face.Eyes)); }
         Assert.Equal(new[] { "Left", "Right" }, eyes.OrderBy(e => e));
         Assert.Equal("Close", Shown(face.Mouth));
@@ -389,7 +383,7 @@ NPC Guard
         Assert.Equal("Emotion", Shown(face.Eyes));
 
         // shocked: open mouth, which rests closed between the shapes of the speech; the delayed Angry was dropped
-        var mouth = new System.Collections.Generic.HashSet<string>();
+        var mouth = new HashSet<string>();
         for (int i = 0; i < 60; i++) { Game.Frames(1); mouth.Add(Shown(face.Mouth)); }
         Assert.Equal(new[] { "Close", "O" }, mouth.OrderBy(m => m));
         Game.Seconds(1.5f);

@@ -24,7 +24,7 @@ public class ScriptEngineTests
         return room;
     }
 
-    static readonly string Data = Game.Data("ScriptEngine"); // items key, rope, wire; triggers DLGTutorial, Lit
+    static readonly string Data = Game.Data("ScriptEngine"); // items key, rope, wire; trigger DLGTutorial
 
     static T Obj<T>(string name) where T : Component
     {
@@ -308,7 +308,7 @@ Object Door
     public void ScriptStateIsSavedAndLoadedWithItsObject()
     {
         Game.Reset(Data);
-        string script = @"
+        Room(@"
 Object Door
     State Closed
         OnState
@@ -318,10 +318,9 @@ Object Door
     State Open
         OnState
             Log ""open""
-";
-        Room(script);
+");
         Game.Click("Door");
-        GameMaster.LoadScene("Room");
+        GameMaster.LoadScene("Room"); // saves, then loads the level again
         Game.Seconds(3);
         XElement saved = XDocument.Load(GameMaster.SaveFileName).Descendants("SCENE_Room_Door").Single();
         Assert.Equal("Open", saved.Element("Script").Element("Door").Element("CurrentState").Value);
