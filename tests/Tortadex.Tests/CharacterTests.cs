@@ -163,6 +163,7 @@ NPC Guard
         Game.Click("Guard");
         AnimatedCharacter face = guard.CharactedAnimation;
         Assert.Equal("GuardFace(Clone)", face.name);
+        Assert.Equal(0.01f, face.transform.localScale.z); // the model is flattened in depth
         Assert.Equal("Angry", Shown(face.Eyes));
 
         // the 2 s voice-over moves the mouth between O and closed, then it rests closed; the text stays

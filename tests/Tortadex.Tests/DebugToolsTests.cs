@@ -14,7 +14,7 @@ public class DebugToolsTests
         Game.Reset(Game.Data("Debug"));
         Engine.DebugBuild = debugBuild;
         Engine.RegisterLevel("001_Platform", Levels.Location("001_Platform", null, null));
-        Game.Location("Office", "Object Door\n\tOnClick\n\t\tSetTrigger Dark\n\t\tDisable self\n", m =>
+        Game.Location("Office", "Object Door\n\tOnClick\n\t\tSetTrigger Dark\n\t\tHint OpenDoor\n\t\tDisable self\n", m =>
             AddSpriteObject<ScreenObject>("Door", m.transform, 100, 700, 120, 120, true));
         Game.Seconds(1);
     }
@@ -132,6 +132,8 @@ public class DebugToolsTests
         Assert.True(Game.Logged("Reset location!"));
         Assert.True(DoorShown); // the location's saved state is gone, the story's is kept
         Assert.True(GameMaster.EvalTrigger("Dark"));
+        Gui("DBG", "Force Save", "Close debug");
+        Assert.DoesNotContain("OpenDoor;", File.ReadAllText(GameMaster.SaveFileName)); // and so are its used hints
 
         Game.Click("Door");
         Gui("DBG", "Reset game");
@@ -139,6 +141,38 @@ public class DebugToolsTests
         Game.Seconds(3);
         Assert.True(DoorShown);
         Assert.False(GameMaster.EvalTrigger("Dark"));
+    }
+
+    [Fact]
+    public void ResetLocationInAnItemSceneResetsThatScene()
+    {
+        Office();
+        Engine.RegisterPrefab("ItemScenes/Item_letter", () =>
+        {
+            ScreenMaster s = Levels.BuildScreen("Item_letter", "Object Seal\n\tOnClick\n\t\tDisable self\n");
+            s.gameObject.AddComponent<ItemScene>();
+            AddSpriteObject<ScreenObject>("Seal", s.transform, 700, 600, 100, 100, true, -10);
+            return s.gameObject;
+        });
+        TortadexProjectSettings.GetInventoryData("Key").ObjectScene = ((GameObject)Resources.Load("ItemScenes/Item_letter", typeof(GameObject))).GetComponent<ItemScene>();
+        GameMaster.Instance.AdventureHUD.HudLocked = true;
+        Menu();
+        Gui("Add item", "Key");
+        Game.Seconds(4);
+        Game.Click("Slot1");
+        Game.Seconds(0.3f);
+        Game.Click("Seal");
+        Game.Seconds(0.5f);
+        Game.Click("ItemSceneClose"); // saves the seal's removal
+        Game.Click("Slot1");
+        Game.Seconds(0.3f);
+        Assert.Null(GameObject.Find("Seal"));
+        Gui("DBG", "Reset location");
+        Game.Key(KeyCode.Return);
+        Game.Seconds(3);
+        Game.Click("Slot1");
+        Game.Seconds(0.3f);
+        Assert.NotNull(GameObject.Find("Seal"));
     }
 
     [Fact]

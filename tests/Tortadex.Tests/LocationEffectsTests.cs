@@ -99,6 +99,9 @@ public class LocationEffectsTests
         Assert.Equal(270f, GameObject.Find("TutorialWindow").transform.position.x); // beside the door, on its right
         Game.Click("close_button");
         Assert.False(TutorialWindow.IsActive);
+        Game.Click("Door"); // the event again: asks again
+        Assert.True(HudMessage.IsActive);
+        Assert.False(TutorialWindow.IsActive);
     }
 
     [Fact]

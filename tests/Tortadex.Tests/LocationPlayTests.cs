@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 using static Builders;
@@ -105,6 +106,7 @@ public class LocationPlayTests
             Transition exit = AddSpriteObject<Transition>("Exit", s.transform, 1400, 700, 200, 400, true);
             exit.TransitionScene = "LocB";
             exit.CursorType = MouseCursor.MouseCursorType.Up;
+            exit.NameID = "SCENEWALK_LocB"; // the scene's name ID: the caption still shows
         });
         Mouse("Exit");
         Assert.Equal(MouseCursor.MouseCursorType.Up, MouseCursor.Instance.CurrentType);
@@ -266,6 +268,8 @@ public class LocationPlayTests
             AddSpriteObject<Transition>("Exit", s.transform, 1400, 700, 200, 400, true).TransitionScene = "LocB";
         });
         GM.AdventureHUD.HudLocked = true;
+        SoundManager.ReportPlayedSounds = true;
+        GM.ItemReleaseSound = (AudioClip)Activator.CreateInstance(typeof(AudioClip), BindingFlags.Instance | BindingFlags.NonPublic, null, new object[] { "Release", 0.05f }, null);
         Game.Click("Box");
         Game.Seconds(4);
         InventorySlot[] slots = GM.InventoryHUD.Slots;
@@ -286,6 +290,7 @@ public class LocationPlayTests
         Game.Click("Slot1");
         Game.Click("Exit"); // drops the item, stays
         Assert.Null(GameMaster.HeldItemID);
+        Assert.Equal(2, Game.Log.Count(l => l.Contains("Playing sound Release"))); // return area, empty spot; the exit drops it silently
         Game.Seconds(1);
         Assert.Equal("LocA", Application.loadedLevelName);
     }

@@ -196,6 +196,7 @@ public class PuzzleTests
         PuzzlePairsItem it = AddSpriteObject<PuzzlePairsItem>(name, parent, x, 600, 150, 150, true, 10);
         it.FoundSprite = AddSprite(name + "Found", it.transform, x, 600, 150, 150, false, 9);
         it.SelectedSprite = AddSprite(name + "Selected", it.transform, x, 600, 150, 150, false, 9);
+        it.StandardSprite = it.GetComponentInChildren<Sprite>(); // its own sprite
         return it;
     }
 
@@ -236,6 +237,12 @@ public class PuzzleTests
         Game.Click("Sun");
         Assert.Equal("PAIRS_DAY", Blackbar.Text);
         Assert.True(sun.Found && moon.Found && !sun.FoundSprite.Hidden);
+        Assert.Equal(Color.black, sun.StandardSprite.SpriteColor);
+        Game.Click("PuzzleReset"); // the HUD reset: found items look as at the start again
+        Assert.True(!sun.Found && sun.FoundSprite.Hidden);
+        Assert.Equal(Color.white, sun.StandardSprite.SpriteColor);
+        Game.Click("Moon");
+        Game.Click("Sun");
         Reload("Altar"); // found items are saved
         Assert.True(sun.Found && moon.Found && !fire.Found);
         Assert.False(p.Finished || p.FinalItem.IsEnabled);

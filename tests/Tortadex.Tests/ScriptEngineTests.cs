@@ -128,9 +128,10 @@ NPC Guard
         refused("Object Door\n    OnClick\n        Undefined 1", "Can't locate custom event Undefined in object script Room\\Door");
 
         // Checked after the last line, but reported with the command's own line.
-        room.ScreenScript = new TextAsset("Object Door\n\tOnClick\n\t\tSetState Lamp Ajar\n\t\tLog x\nObject Lamp");
+        room.ScreenScript = new TextAsset("Object Door\n\tOnClick\n\t\tSetState Lamp Ajar\n\t\tSetMouseCursor Ghost Look\n\t\tSetClueHeader Ghost X\n\t\tLog x\nObject Lamp");
         room.CompileScripts();
         Assert.True(Game.Logged("object Lamp doesn't contain state Ajar - line 2"));
+        Assert.True(Game.Logged("can't find object Ghost on line 3") && Game.Logged("can't find object Ghost on line 4"));
     }
 
     [Fact]

@@ -220,9 +220,10 @@ public class StoryTests
     public void CluesThatAreHiddenMisplacedOrWithoutBoard()
     {
         Game.Reset(Data);
-        Office("Object Note\n\tOnClick\n\t\tSetChapter Chapter2\n\t\tAddClue Motive\n\t\tAddClue Glove\n\t\tPlaceClue Ticket\n", s => Thing(s, "Note", 100));
+        Office("Object Note\n\tOnClick\n\t\tSetChapter Chapter2\n\t\tAddClue Motive\n\t\tAddClue Glove 1 Sounds/GUI/Fanfare\n\t\tPlaceClue Ticket\n", s => Thing(s, "Note", 100));
         RegisterBoard();
         Game.Click("Note");
+        Assert.Contains(UnityEngine.Object.FindObjectsOfType<AudioSource>(), a => a.isPlaying && a.clip != null && a.clip.name == "Fanfare"); // the clue's own sound
         Assert.True(GameMaster.HasClue("Motive"));
         Assert.Equal(0, GameMaster.Instance.Clues.GetUnassignedClueCount("Chapter2"));
         Assert.Equal(1, GameMaster.Instance.Clues.GetUnassignedClueCount("Chapter1")); // the hidden clue is not counted
@@ -305,6 +306,17 @@ public class StoryTests
         Game.Click("Note");
         Game.Click("Hint"); // an unplaced clue comes before walking
         Assert.Equal(GameMaster.Instance.ClueButton.GetArea(true, false, false).center.x, HintTargets()[0].center.x);
+
+        // two exits: the walk goes toward the nearer hint (Cellar, Vault), not the first exit's (Yard, Garden, Shed)
+        Game.Reset(Data);
+        Level("Lobby", null, s =>
+        {
+            AddSpriteObject<Transition>("YardDoor", s.transform, 300, 700, 120, 300, true).TransitionScene = "Yard";
+            AddSpriteObject<Transition>("CellarDoor", s.transform, 900, 700, 120, 300, true).TransitionScene = "Cellar";
+        });
+        Game.Seconds(20);
+        Game.Click("Hint");
+        Assert.Equal(Area("CellarDoor"), HintTargets()[0]);
     }
 
     [Fact]
@@ -362,6 +374,7 @@ public class StoryTests
                     string scene = places[b][i];
                     MapLocation loc = AddObject<MapLocation>(scene + "Pin", gui.AllBlocks[b].transform, 200 + 400 * i, 600);
                     loc.TransitionScene = scene;
+                    if (scene == "Hall") loc.NameID = "MAP_Hall";
                     loc.SecondaryLocations = new string[0];
                     foreach (string suffix in new[] { "_AA", "_CL", "_SEL" }) AddSprite(scene + suffix, loc.transform, 200 + 400 * i, 600, 100, 100);
                 }
@@ -399,6 +412,9 @@ public class StoryTests
         Assert.False(Shown("AtticPin") || Shown("Block0")); // never visited; the other block
         Assert.Equal("BLOCK_1", Text("BlockName"));
         Assert.True(Get<ScreenButton>("Next").ButtonActive);
+        Engine.SetMousePosition(Program.ScreenPointOf("HallPin").Value);
+        Game.Frames(2);
+        Assert.Equal("The hall", MouseCursor.Instance.MouseCursorMessage); // a NameID set leaves it its walk name
 
         Game.Click("Next");
         Assert.True(Shown("OfficePin") && Shown("Office_AA") && !Shown("Office_CL") && !Shown("Block1"));

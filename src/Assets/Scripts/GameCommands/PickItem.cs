@@ -138,7 +138,7 @@ namespace GameCommands
                     {
                         Debug.LogError("Script contains invalid clue " + ItemID);    
                     }
-                    return;
+                    break;
                 case ItemType.Diary:
                     if(!TortadexProjectSettings.IsValidDiaryEntry(ItemID))
                     {

@@ -33,7 +33,8 @@ namespace GameCommands
                 case tutType.StartTutorial:
                     if(Waiting)
                     {
-                        return !TutorialWindow.TutorialStartWindow;
+                        Waiting = TutorialWindow.TutorialStartWindow;
+                        return !Waiting;
                     }
                     TutorialWindow.StartTutorial(TextBase.GetText(this.data));
                     Waiting = true;

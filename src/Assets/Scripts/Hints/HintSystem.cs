@@ -396,7 +396,7 @@ public class HintLocation
 		if (closestSteps == int.MaxValue)
 			return -1;
 		
-		return closestSteps;
+		return closestSteps + 1;
 	}
 
 	public static bool ReportFoundAction = false;

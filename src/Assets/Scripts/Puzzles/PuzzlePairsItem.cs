@@ -18,8 +18,8 @@ public class PuzzlePairsItem : ScreenObject {
         set {
             _found = value;
             if (FoundSprite != null) FoundSprite.Hidden = !Found;
-            if (StandardSprite != null && value) {
-                StandardSprite.SpriteColor = Color.black;
+            if (StandardSprite != null) {
+                StandardSprite.SpriteColor = value ? Color.black : Color.white;
             }
             if (colorizer != null) {
                 colorizer.SpriteColor = Found

@@ -62,7 +62,7 @@ public class Transition : ScreenObject
 	{
 		get 
 		{
-			if ( ! String.IsNullOrEmpty(NameID))
+			if ( ! String.IsNullOrEmpty(ScriptSetNameID))
 				return base.ObjectName;
 
 			if (cachedName == null)

@@ -1599,7 +1599,8 @@ public class GameMaster : MonoBehaviour
         // play sound
         if (HeldItem != null)
         {
-            SoundManager.PlaySound(ItemReleaseSound);
+            if (playSound)
+                SoundManager.PlaySound(ItemReleaseSound);
             SelectInventoryItem(null, null);
         }
     }
@@ -2800,14 +2801,14 @@ public class GameMaster : MonoBehaviour
         XMLNode list = save.FindNode("SCENES", false);
         if (list != null)
         {
-            XMLNode no = list.FindNode(CurrentScreenName, false);
+            XMLNode no = list.FindNode(currentItemScene != null ? "SCENE_" + currentItemScene.name : CurrentScreenName, false);
             if (no != null)
             {
                 list.DeleteNode(no);
             }
         }
 
-        Hints.HintManager.Instance.ResetLocation(CurrentScreenName);
+        Hints.HintManager.Instance.ResetLocation(currentItemScene != null ? currentItemScene.name : Application.loadedLevelName);
         
         UpdateSaveGame(false);
 

@@ -115,7 +115,7 @@ public class MapLocation : ScreenObject
     {
         get
         {
-            if (!string.IsNullOrEmpty(NameID))
+            if (!string.IsNullOrEmpty(ScriptSetNameID))
             {
                 return base.ObjectName;
             }

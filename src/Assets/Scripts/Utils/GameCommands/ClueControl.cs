@@ -22,6 +22,7 @@ namespace GameCommands
         public string text;
 
         private string targetID;
+        private int line; // the command's line: PostCompile runs after the last line
 
         public ClueControl()
         {
@@ -80,6 +81,7 @@ namespace GameCommands
                 Debug.LogError("wrong text id " + id + " in clueboard control!");
             }
 
+            line = cc.currentLineIndex;
             cc.AddPostCompileTask(this);
         }
 
@@ -88,7 +90,7 @@ namespace GameCommands
             Target = cc.FindSceneObject<ClueBoardItem>(targetID);
             if (Target == null)
             {
-                Debug.LogError("Compilation failed, can't find object " + targetID + " on line " + cc.currentLineIndex);
+                Debug.LogError("Compilation failed, can't find object " + targetID + " on line " + line);
             }
         }
     }

@@ -7,6 +7,7 @@ namespace GameCommands
     {
         public ScreenObject Target;
         protected string targetID;
+        protected int line; // the command's line: PostCompile runs after the last line
         private MouseCursor.MouseCursorType CursorType;
 
         public MouseControl()
@@ -23,6 +24,7 @@ namespace GameCommands
         {
             this.targetID = words[1];
             this.CursorType = MouseCursor.ParseCursor(words[2]);
+            line = cc.currentLineIndex;
             cc.AddPostCompileTask(this);
         }
 
@@ -31,7 +33,7 @@ namespace GameCommands
             Target = cc.FindSceneObject<ScreenObject>(targetID);
             if (Target == null)
             {
-                Debug.LogError("Compilation failed, can't find object " + targetID + " on line " + cc.currentLineIndex);
+                Debug.LogError("Compilation failed, can't find object " + targetID + " on line " + line);
             }
         }
     }

@@ -112,6 +112,7 @@ public class NPC : ScreenObject
 			//Switch scale back to normal 
 			Vector3 s = _model.transform.localScale;
 			s.z = 0.01f;
+			_model.transform.localScale = s;
 
 			int layer = LayerMask.NameToLayer("ZoomLayer");
 
