@@ -21,21 +21,8 @@ public static class Utils
         if (root == null)
             return null;
 
-        if (!includeInactive && !root.gameObject.activeInHierarchy)
-            return null;
-
-        T res = root.GetComponent<T>();
-        if (res != null)
-            return res;
-
-        foreach (Transform ch in root)
-        {
-            res = FindObject<T>(ch, includeInactive);
-            if (res != null)
-                return res;
-        }
-
-        return null;
+        T[] found = root.GetComponentsInChildren<T>(includeInactive);
+        return found.Length > 0 ? found[0] : null;
     }
 
     /// <summary>
@@ -56,21 +43,7 @@ public static class Utils
     /// </summary>
     public static List<T> SearchAllObjects<T>(Transform root) where T : Component
     {
-        List<T> result = new List<T>();
-        SearchAllObjects<T>(root, result);
-        return result;
-    }
-
-    private static void SearchAllObjects<T>(Transform tr, List<T> result) where T : Component
-    {
-        if (tr == null)
-            return;
-
-        result.AddRange(tr.GetComponents<T>());
-        foreach (Transform ch in tr)
-        {
-            SearchAllObjects<T>(ch, result);
-        }
+        return new List<T>(root.GetComponentsInChildren<T>(true));
     }
 
     /// <summary>

@@ -60,11 +60,6 @@ public class CharacterTests
         return q == null ? new string[0] : q.GetComponentsInChildren<ScreenButton>().Select(b => b.Text).ToArray();
     }
 
-    static string[] Said()
-    {
-        return Game.Log.Where(l => l.StartsWith("Log: TMP:")).Select(l => l.Substring(9).Trim()).ToArray();
-    }
-
     static string[] Errors()
     {
         return Game.Log.Where(l => l.StartsWith("Error") || l.StartsWith("Exception")).ToArray();
@@ -220,7 +215,7 @@ NPC Guard
         Log ""quit""
 ");
         Game.Click("Guard"); // nothing to ask, nothing said: the dialogue ends at once
-        Assert.Equal(new[] { "none", "quit" }, Said());
+        Assert.Equal(new[] { "none", "quit" }, Game.Said());
         Assert.Null(DialogueManager.CurrentNPC);
         Assert.False(DialogueManager.IsActive);
 
@@ -228,9 +223,9 @@ NPC Guard
         Game.Frames(2);
         Assert.Same(guard, DialogueManager.CurrentNPC);
         Assert.True(DialogueManager.IsActive);
-        Assert.Equal(2, Said().Length);
+        Assert.Equal(2, Game.Said().Length);
         guard.CustomScript.FireEvent("Check");
-        Assert.Equal(new[] { "none", "quit", "none", "quit" }, Said());
+        Assert.Equal(new[] { "none", "quit", "none", "quit" }, Game.Said());
         Assert.False(DialogueManager.IsActive);
 
         // a line said out of a dialogue opens it for the line; StopDialogue then ends it
@@ -238,9 +233,9 @@ NPC Guard
         Game.Frames(2);
         Assert.Same(guard, DialogueManager.CurrentNPC);
         Assert.Equal("TMP:Hello? ", Blackbar.VisibleText);
-        Assert.Equal(4, Said().Length);
+        Assert.Equal(4, Game.Said().Length);
         ClickDialogue();
-        Assert.Equal(new[] { "none", "quit", "none", "quit", "said", "quit" }, Said());
+        Assert.Equal(new[] { "none", "quit", "none", "quit", "said", "quit" }, Game.Said());
         Assert.False(DialogueManager.IsActive);
         Assert.Empty(Errors());
     }
@@ -283,7 +278,7 @@ NPC Guard
         Assert.Equal(new[] { "Error: NPC Script doesn't contain handler for a response q_odd" }, Errors());
         Game.Seconds(0.5f);
         Ask("TMP: Bye");
-        Assert.Equal(new[] { "quit" }, Said());
+        Assert.Equal(new[] { "quit" }, Game.Said());
         Assert.Null(DialogueManager.CurrentNPC);
     }
 
@@ -322,7 +317,7 @@ Object Lever
         ClickDialogue();
         Game.Click("Slot1");
         ClickDialogue();
-        Assert.Equal(new[] { "poke", "coin" }, Said());
+        Assert.Equal(new[] { "poke", "coin" }, Game.Said());
         Assert.True(DialogueManager.IsActive);
     }
 

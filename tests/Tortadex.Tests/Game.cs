@@ -5,6 +5,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 
@@ -83,6 +84,18 @@ public static class Game
     {
         Engine.PressKey(key);
         Frames(2);
+    }
+
+    /// <summary>The texts the scripts' <c>Log "..."</c> command logged ("TMP:" lines), in order.</summary>
+    public static string[] Said()
+    {
+        return Log.Where(l => l.StartsWith("Log: TMP:")).Select(l => l.Substring(9).Trim()).ToArray();
+    }
+
+    /// <summary>A sound clip asset as the inspector assigns one: a name and a length (Unity has no public constructor).</summary>
+    public static AudioClip Clip(string name, float length = 0.05f)
+    {
+        return (AudioClip)Activator.CreateInstance(typeof(AudioClip), BindingFlags.Instance | BindingFlags.NonPublic, null, new object[] { name, length }, null);
     }
 
     /// <summary>True when a logged line contains the text.</summary>

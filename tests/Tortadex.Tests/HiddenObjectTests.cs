@@ -3,7 +3,6 @@
 // built here as the scene and the prefab would hold them.
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 using static Builders;
@@ -20,8 +19,7 @@ public class HiddenObjectTests
         HOHud hud = root.AddComponent<HOHud>();
         Transform t = root.transform;
         // The mis-click sound asset (2 s long).
-        hud.MisClickSound = (AudioClip)Activator.CreateInstance(typeof(AudioClip), BindingFlags.NonPublic | BindingFlags.Instance,
-            null, new object[] { "MisClick", 2f }, null);
+        hud.MisClickSound = Game.Clip("MisClick", 2f);
         hud.BlackEffect = AddSprite("BlackEffect", t, 0, H, W, H, false, -80).gameObject;
         hud.PickEffect = Node("PickEffect", null);
         hud.QuitButton = AddButton("QuitButton", t, 1580, 950, 110, 40, -10);

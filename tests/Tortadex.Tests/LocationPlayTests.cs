@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 using static Builders;
@@ -269,7 +268,7 @@ public class LocationPlayTests
         });
         GM.AdventureHUD.HudLocked = true;
         SoundManager.ReportPlayedSounds = true;
-        GM.ItemReleaseSound = (AudioClip)Activator.CreateInstance(typeof(AudioClip), BindingFlags.Instance | BindingFlags.NonPublic, null, new object[] { "Release", 0.05f }, null);
+        GM.ItemReleaseSound = Game.Clip("Release");
         Game.Click("Box");
         Game.Seconds(4);
         InventorySlot[] slots = GM.InventoryHUD.Slots;

@@ -4,7 +4,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using System.Xml.Linq;
 using UnityEngine;
 using Xunit;
@@ -23,11 +22,8 @@ public class PuzzleTests
         return Game.Log.Count(l => l.Contains(text));
     }
 
-    // A sound clip as the inspector assigns one (a name and a length); SoundManager logs "Playing sound <name>".
-    static AudioClip Clip(string name)
-    {
-        return (AudioClip)Activator.CreateInstance(typeof(AudioClip), BindingFlags.Instance | BindingFlags.NonPublic, null, new object[] { name, 0.05f }, null);
-    }
+    // A sound clip as the inspector assigns one; SoundManager logs "Playing sound <name>".
+    static AudioClip Clip(string name) { return Game.Clip(name); }
 
     static void At(float x, float y, int button = 0)
     {

@@ -31,11 +31,6 @@ public class ScriptEngineTests
         return ScreenMaster.GetCurrentMainScreen().transform.Find(name).GetComponent<T>();
     }
 
-    static string[] Said()
-    {
-        return Game.Log.Where(l => l.StartsWith("Log: TMP:")).Select(l => l.Substring(9).Trim()).ToArray();
-    }
-
     static string[] Errors()
     {
         return Game.Log.Where(l => l.StartsWith("Error") || l.StartsWith("Exception")).ToArray();
@@ -156,16 +151,16 @@ Object Lamp
         Log ""lamp""
 ");
         Game.Click("Door");
-        Assert.Equal(new[] { "closed", "knock" }, Said());
+        Assert.Equal(new[] { "closed", "knock" }, Game.Said());
         Assert.True(VM.PendingBlockingAction);
         Game.Click("Lamp"); // ignored: the door's event holds the input
-        Assert.Equal(new[] { "closed", "knock" }, Said());
+        Assert.Equal(new[] { "closed", "knock" }, Game.Said());
         Game.Seconds(1);
-        Assert.Equal(new[] { "closed", "knock", "creak", "open" }, Said());
+        Assert.Equal(new[] { "closed", "knock", "creak", "open" }, Game.Said());
         Assert.Equal("Open", Obj<ScreenObject>("Door").CurrentState);
         Assert.False(VM.PendingBlockingAction);
         Game.Click("Lamp");
-        Assert.Equal("lamp", Said().Last());
+        Assert.Equal("lamp", Game.Said().Last());
     }
 
     [Fact]
@@ -183,13 +178,13 @@ Object Door
         Log ""c""
 ");
         Obj<ScreenObject>("Door").CustomScript.FireEvent("OnClick");
-        Assert.Equal(new[] { "a" }, Said());
+        Assert.Equal(new[] { "a" }, Game.Said());
         Game.Frames(1);
-        Assert.Equal(new[] { "a", "b" }, Said());
+        Assert.Equal(new[] { "a", "b" }, Game.Said());
         Assert.True(PickedItemAnimation.IsPlaying);
         Assert.True(VM.PendingBlockingAction);
         Game.Seconds(3);
-        Assert.Equal(new[] { "a", "b", "c" }, Said());
+        Assert.Equal(new[] { "a", "b", "c" }, Game.Said());
         Assert.True(GameMaster.HasItem("key"));
     }
 
@@ -226,7 +221,7 @@ Object Door
         door.OnItemUse("wire");
         door.OnItemUse("hammer");
         Game.Click("Door");
-        Assert.Equal(new[] { "unlocked", "tied", "no", "hi Anna", "HI", "who?" }, Said());
+        Assert.Equal(new[] { "unlocked", "tied", "no", "hi Anna", "HI", "who?" }, Game.Said());
     }
 
     [Fact]
@@ -255,7 +250,7 @@ NPC Guard
         Assert.Equal("Hans", answer);
         guard.CustomScript.FireQuery("Ask", "weather", (sender, v) => answer = (string)v);
         Assert.Equal("0", answer);
-        Assert.Empty(Said());
+        Assert.Empty(Game.Said());
 
         // NPC.IsIdle asks OnIdleCheck, here answered from inside a state: the active model shows for "true".
         guard.IdleModel = Builders.Node("Idle", guard.transform);
@@ -295,13 +290,13 @@ Object Door
                     ResetTrigger DLGTutorial
 ");
         Game.Click("Door");
-        Assert.Equal(new[] { "off", "on" }, Said());
+        Assert.Equal(new[] { "off", "on" }, Game.Said());
         Assert.True(GameMaster.EvalTrigger("DLGTutorial"));
         Game.Click("Door");
-        Assert.Equal(new[] { "off", "on", "on" }, Said());
+        Assert.Equal(new[] { "off", "on", "on" }, Game.Said());
         Assert.False(GameMaster.EvalTrigger("DLGTutorial"));
         Game.Click("Door");
-        Assert.Equal(new[] { "off", "on", "on", "on", "off" }, Said());
+        Assert.Equal(new[] { "off", "on", "on", "on", "off" }, Game.Said());
         Assert.Equal("Off", Obj<ScreenObject>("Lamp").CurrentState);
     }
 
@@ -325,7 +320,7 @@ Object Door
         Game.Seconds(3);
         XElement saved = XDocument.Load(GameMaster.SaveFileName).Descendants("SCENE_Room_Door").Single();
         Assert.Equal("Open", saved.Element("Script").Element("Door").Element("CurrentState").Value);
-        Assert.Equal(new[] { "closed", "open", "open" }, Said());
+        Assert.Equal(new[] { "closed", "open", "open" }, Game.Said());
         Assert.Equal("Open", Obj<ScreenObject>("Door").CurrentState);
     }
 }

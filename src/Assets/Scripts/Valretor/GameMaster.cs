@@ -1655,7 +1655,7 @@ public class GameMaster : MonoBehaviour
             else
             {
                 PlaySound(ItemInventorySound);
-                if (SlotForHeldItem != null && HeldItem != null && SlotForHeldItem.CurrentItem == HeldItem) SlotForHeldItem.IsEnabled = true; // the item held before goes back
+                SelectInventoryItem(null, null); // the item held before goes back to its slot
                 HeldItem = item;
                 MouseCursor.Instance.HeldItem = item.ItemTexture;
                 slot.IsEnabled = false;

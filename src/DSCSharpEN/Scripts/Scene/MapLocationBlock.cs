@@ -31,7 +31,7 @@ public class MapLocationBlock : ScreenObject
     {
         get
         {
-            Start(); // MapGui.Start may ask before this block's own Start ran
+            UpdateStatus(); // asked when needed: MapGui.Start may ask before this block's Start, its locations' Awake has run by then
             if (_blocked)
             {
                 return false;
@@ -46,9 +46,8 @@ public class MapLocationBlock : ScreenObject
         MyLocations = transform.GetComponentsInChildren<MapLocation>(true);
     }
 
-    protected override void Start()
+    protected void UpdateStatus()
     {
-        base.Start();
         _blocked = GameMaster.MapBlockLocked(name);
         _visited = false;
         foreach (MapLocation loc in MyLocations)

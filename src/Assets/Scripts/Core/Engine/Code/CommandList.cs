@@ -95,7 +95,8 @@ namespace GameCommands
                 }
                 Current++;
 
-                if (BreakExecution || (GetEvent() != null && GetEvent().BreakExecution))
+                CommandEvent ev = GetEvent();
+                if (BreakExecution || (ev != null && ev.BreakExecution))
                 {
                     BreakExecution = false;
                     Current = Commands.Count;
