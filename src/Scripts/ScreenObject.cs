@@ -450,8 +450,9 @@ public class ScreenObject : MonoBehaviour {
         }
         foreach (ScreenObject so in SubObjects)
         {
-            if (so.IsEnabled)
+            if (so._isEnabled) // on with its parent: faded out with it, still enabled
             {
+                so._isEnabled = false;
                 so.FadeIn(from, fadeTimer);
             }
         }

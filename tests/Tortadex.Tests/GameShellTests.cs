@@ -157,7 +157,7 @@ Object Lamp
         Assert.Equal(1, ProfileManager.ProfileCount);
 
         Game.Click("DeleteButton");                      // the last profile can't be deleted
-        Assert.Equal("This is the last profile. Delete it anyway?", GameObject.Find("message_area").GetComponent<ScreenText>().Text);
+        Assert.Equal("This is the last profile. It can't be deleted.", GameObject.Find("message_area").GetComponent<ScreenText>().Text);
         Game.Click("buttonok");
         Assert.Equal(1, ProfileManager.ProfileCount);
 
@@ -419,5 +419,6 @@ Object Lamp
         Game.Click("buttonok");
         Assert.True(Engine.QuitRequested);
         Assert.True(GameMaster.FinishedGame);
+        Assert.NotNull(Save("Amanda").Element("FINISHED")); // a restart refuses to continue
     }
 }

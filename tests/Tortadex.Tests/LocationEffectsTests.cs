@@ -152,6 +152,7 @@ public class LocationEffectsTests
         Play("Object Door\n\tOnClick\n\t\tDisable Lamp\n\t\tHideSprite Glow\n\t\tWaitFadeAlpha Shade 0.5 0.5\n\t\tWaitAnimation Spinner\n\t\tEnable Lamp\n\t\tShowSprite Glow\n", m =>
         {
             lamp = AddSpriteObject<ScreenObject>("Lamp", m.transform, 400, 700, 150, 150, false);
+            AddSpriteObject<ScreenObject>("LensRim", lamp.transform, 420, 680, 50, 50, false); // faded out and in with the lamp
             AddSprite("Glow", m.transform, 600, 700, 100, 100);
             AddSprite("Shade", m.transform, 800, 700, 100, 100);
             spin = AddAnimated("Spinner", m.transform, 1000, 700, 3);
@@ -174,6 +175,8 @@ public class LocationEffectsTests
         Assert.True(lamp.IsEnabled && lamp.gameObject.activeSelf);
         Assert.False(glow.Hidden);
         Assert.True(GameMaster.Instance.InputActive);
+        Game.Seconds(0.3f);
+        Assert.Equal(1f, SpriteNamed("LensRim_sprite").SpriteColor.a);
     }
 
     [Fact]

@@ -229,6 +229,7 @@ public class LocationPlayTests
         // 7 stacks of 3 coins and the key: the bar scrolled to show the key in the last slot
         Assert.Equal("key", slots[6].CurrentItem.ItemID);
         Assert.Equal(3, ((InventoryItemInstance)slots[0].CurrentItem).Count);
+        Assert.All(slots, slot => Assert.True(slot.IsEnabled)); // every coin stack shows once its icon has landed
         Game.Click("LeftMove");
         Assert.Equal("coin", slots[6].CurrentItem.ItemID);
         Game.Click("RightMove");

@@ -500,6 +500,9 @@ public class PuzzleTests
         Wait();
         Assert.True(red.Activated && blue.Activated && g.Finished);
         Assert.True(g.LockedSprite.Hidden && !g.UnlockedSprite.Hidden);
+        Game.Click("Left"); // a solved lock turns no more
+        Wait();
+        Assert.True(red.Activated && blue.Activated && g.LockedSprite.Hidden);
         Assert.Equal(1, Count("TMP:Gate.OnWin"));
     }
 

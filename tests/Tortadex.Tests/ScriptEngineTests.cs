@@ -15,8 +15,9 @@ public class ScriptEngineTests
     {
         ScreenMaster room = Game.Location("Room", script == null ? null : script.Replace("    ", "\t"), s =>
         {
-            Builders.AddSpriteObject<ScreenObject>("Door", s.transform, 100, 800, 200, 300, true);
-            Builders.AddSpriteObject<ScreenObject>("Lamp", s.transform, 600, 800, 200, 300, true);
+            Builders.AddSprite("Glass", Builders.AddSpriteObject<ScreenObject>("Door", s.transform, 100, 800, 200, 300, true).transform, 150, 700, 50, 50);
+            ScreenObject lamp = Builders.AddSpriteObject<ScreenObject>("Lamp", s.transform, 600, 800, 200, 300, true);
+            Builders.AddSprite("Glass", Builders.Node("Shade", lamp.transform).transform, 650, 700, 50, 50);
             Builders.AddSpriteObject<ZoomView>("Closeup", s.transform, 300, 700, 800, 500, false, -2);
             Builders.AddSpriteObject<NPC>("Guard", s.transform, 1100, 800, 200, 400, true);
         });
@@ -67,6 +68,7 @@ Object Lamp
     State On
         OnState
             SetAlpha Lamp_sprite 0.5
+            HideSpriteNF Glass
 Zoom Closeup
     OnZoomOpen
         Call Door Knock
@@ -97,6 +99,8 @@ NPC Guard
         Assert.Equal("CallEvent", times.Branches[times.Switch.Default].Commands.Single().ToString());
 
         Assert.Equal(new[] { "Off", "On" }, Obj<ScreenObject>("Lamp").CustomScript.States.Keys);
+        var glass = (SpriteControll)Obj<ScreenObject>("Lamp").CustomScript.States["On"].Events["OnState"].Commands[1];
+        Assert.Same(Obj<Transform>("Lamp").Find("Shade").Find("Glass").GetComponent<Sprite>(), glass.Targets.Single()); // its own, not the Door's
         Assert.Equal("CallEvent", Obj<ZoomView>("Closeup").CustomScript.Events["OnZoomOpen"].Commands.Single().ToString());
         Assert.IsType<CharacterControl>(Obj<NPC>("Guard").CustomScript.Events["OnClick"].Commands.Single());
     }

@@ -163,11 +163,11 @@ public class StoryTests
                 items[i].ClueID = ids[i];
             }
             items[2].IsFinalClue = true;
-            foreach (string line in new[] { "Line", "Rough" })
+            foreach (string line in new[] { "Line", "Rough", "String" }) // String: from the glove to the final clue
             {
                 ClueBoardConnection c = AddSpriteObject<ClueBoardConnection>(line, s.transform, 400, line == "Line" ? 700 : 600, 400, 10, false);
-                c.SourceClue = items[0];
-                c.TargetClue = items[1];
+                c.SourceClue = items[line == "String" ? 1 : 0];
+                c.TargetClue = items[line == "String" ? 2 : 1];
                 c.RoughConnection = line == "Rough";
             }
         }));
@@ -203,7 +203,7 @@ public class StoryTests
         Assert.False(Game.Logged("Board done"));
 
         UseClue("Slot1", "GloveSpot");
-        Assert.True(GameMaster.CluePlaced("Glove") && Shown("Line") && !Shown("Rough") && Shown("0"));
+        Assert.True(GameMaster.CluePlaced("Glove") && Shown("Line") && !Shown("Rough") && Shown("String") && Shown("0"));
         Assert.Equal(ClueBoardItem.ClueItemStatus.Final, Get<ClueBoardItem>("FinalSpot").Status);
         Assert.True(Game.Logged("Board done"));
 

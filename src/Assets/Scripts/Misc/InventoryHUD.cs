@@ -186,7 +186,6 @@ public class InventoryHUD : MonoBehaviour
 				if (slot.CurrentItem != null && slot.CurrentItem.ItemID == item)
 				{
 					slot.IsEnabled = true;
-					return;
 				}
 			}
 		}

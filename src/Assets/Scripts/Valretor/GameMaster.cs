@@ -1496,6 +1496,7 @@ public class GameMaster : MonoBehaviour
             (callback, res) =>
             {
                 FinishedGame = true;
+                UpdateSaveGame();
                 Application.Quit();
             },
             0,

@@ -230,11 +230,6 @@ namespace GameCommands
                     return result;
             }
             
-            //find in global scope
-            var gmObject = GameObject.Find(name);
-            if (gmObject != null)
-                return gmObject.GetComponent<T>();
-            
             return null;
             
         }
@@ -258,7 +253,16 @@ namespace GameCommands
             var mainScr = ScreenMaster.GetCurrentMainScreen();
             if(mainScr == null)
                 throw new Exception("Can't find screen master in the current scene!");
-            return FindSceneObject<T>(mainScr.transform, name);
+            T inScreen = FindSceneObject<T>(mainScr.transform, name);
+            if (inScreen != null)
+                return inScreen;
+            
+            //find in global scope
+            var gmObject = GameObject.Find(name);
+            if (gmObject != null)
+                return gmObject.GetComponent<T>();
+            
+            return null;
         }
         
         protected ScreenObject SearchScreenObjectInHierarchy(Transform tr, string name)

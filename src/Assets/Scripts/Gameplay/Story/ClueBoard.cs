@@ -63,11 +63,6 @@ public class ClueBoard : MonoBehaviour
 			clue.UpdateSourceStatus();
 		}
 		
-		foreach (var con in AllConnections)
-		{
-			con.CheckState();
-		}
-		
 		if (numFound == AllClueItems.Length - 1)
 		{
 			if (finalClue != null)
@@ -89,6 +84,11 @@ public class ClueBoard : MonoBehaviour
 			{
 				Debug.LogError("Can't find final!");
 			}
+		}
+		
+		foreach (var con in AllConnections)
+		{
+			con.CheckState();
 		}
 	}
 	

@@ -67,7 +67,7 @@ public class PuzzleGateLock : PuzzleBase
         this.LockedSprite.Hidden = finished;
         this.UnlockedSprite.Hidden = !finished;
 
-        if (finished)
+        if (finished && !this.Finished)
         {
             this.Win();
         }

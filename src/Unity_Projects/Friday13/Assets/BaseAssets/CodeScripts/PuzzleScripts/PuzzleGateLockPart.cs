@@ -91,7 +91,7 @@ public class PuzzleGateLockPart : ScreenObject
     /// <param name="y">The y coordinate.</param>
     public override void OnMouseClick(Sprite sprite, float x, float y)
     {
-        if (this.rotating)
+        if (this.rotating || this.PuzzleMaster.Finished)
             return;
 
         Rotation += 2;
