@@ -1,6 +1,7 @@
 // The GameMaster prefab as Unity would load it (Resources "GameMaster", GameMaster.cs Instance): the
 // GameMaster with its IngameDebug and InputManager, the camera rig and the HUD objects whose fields and
-// lookups the game's code dereferences, named as the code looks them up. Only objects the code reaches.
+// lookups the game's code dereferences, named as the code looks them up. Likewise the HO HUD prefab that
+// every HO scene loads (Resources "HOHUD", HOScreen.Awake). Only objects the code reaches.
 using UnityEngine;
 using static Builders;
 
@@ -45,6 +46,59 @@ public static class GamePrefabs
         {
             if (dlg is PauseDialogue || dlg is HelpPage || dlg is HudMessage || dlg is OptionsDialogue) SetPriority(dlg, 10);
         }
+        return root;
+    }
+
+    /// <summary>Builds the "HOHUD" prefab (HOUI.cs HOHud fields): the mis-click sound and black effect, the pick
+    /// effect prefab, quit/back buttons, the HO hint, three slots (a "ClickSlot" sprite and a text each) and the
+    /// toolkit frame: a tool ("Tool" sprite) and its cursor per tool type, the magnifier with its full-screen click area.</summary>
+    public static GameObject BuildHOHud()
+    {
+        GameObject root = Node("HOHUD", null);
+        HOHud hud = root.AddComponent<HOHud>();
+        Transform t = root.transform;
+        hud.MisClickSound = Resources.Load("Sounds/GUI/MisClick", typeof(AudioClip)) as AudioClip;
+        hud.BlackEffect = AddSprite("BlackEffect", t, 0, Height, Width, Height, false, -80).gameObject;
+        hud.PickEffect = ParticlePrefab("PickEffect");
+        hud.QuitButton = AddButton("QuitButton", t, 1580, 950, 110, 40, -10);
+        hud.BackTrigger = AddButton("BackTrigger", t, 1580, 900, 110, 40, -10);
+
+        HintButton hint = AddObject<HintButton>("HOHint", t, 20, 120, -10);
+        foreach (string s in new string[] { "hint", "skip", "light_red", "light_green" })
+        {
+            AddSprite(s, hint.transform, 20, 120, 110, 110, s == "hint" || s == "skip", -10);
+        }
+        hint.Arrow = Node("Arrow", hint.transform, 75, 65, -11);
+        hud.Hint = hint;
+
+        hud.InventorySlots = new HOItemSlot[3];
+        for (int i = 0; i < 3; i++)
+        {
+            float x = 400 + i * 140;
+            HOItemSlot slot = AddObject<HOItemSlot>("Slot" + i, t, x, 120, -10);
+            AddSprite("ClickSlot", slot.transform, x, 120, 110, 110, true, -10);
+            AddText("SlotText", slot.transform, x + 55, 20, -11);
+            hud.InventorySlots[i] = slot;
+        }
+
+        // HOHud.Awake finds the tools under it; the order of the names is HOTool.HOToolType's.
+        hud.LeftFrame = Node("LeftFrame", t).AddComponent<HOHudLeftFrame>();
+        System.Type[] cursors = { typeof(HOMagnifier), typeof(HOSpray), typeof(HOBrush), typeof(HOFlashlight) };
+        string[] names = { "Magnifier", "Blood", "Fingerprint", "Flashlight" };
+        for (int i = 0; i < 4; i++)
+        {
+            float y = 900 - i * 100;
+            HOTool tool = AddObject<HOTool>(names[i] + "Tool", hud.LeftFrame.transform, 10, y, -10);
+            tool.ToolType = (HOTool.HOToolType)i;
+            AddSprite("Tool", tool.transform, 10, y, 80, 80, true, -10);
+            HOToolCursor cursor = (HOToolCursor)Node(names[i] + "Cursor", t).AddComponent(cursors[i]);
+            if (cursor is HOMagnifier)
+            {
+                ((HOMagnifier)cursor).Detector = AddSpriteObject<HOMagnifyDetect>("MagnifyDetector", t, 0, Height, Width, Height, true, -90).gameObject;
+            }
+            tool.CursorTool = cursor;
+        }
+        Serialize(t);
         return root;
     }
 
@@ -286,15 +340,22 @@ public static class GamePrefabs
         AddButton("button_pageright", t, 1370, 160, 60, 50, -51);
     }
 
-    /// <summary>PickedItemAnimation: its ItemIcon sprite and the four particle prefabs it instantiates.</summary>
+    /// <summary>The PickedItemAnimation pool (each one joins it in Awake; Play takes a free one): one for each kind of
+    /// pick that flies, an item, a clue and a diary entry, which one event may start together. Each has its ItemIcon
+    /// sprite and the four particle prefabs it instantiates.</summary>
     static void BuildPickedItemAnimation(Transform parent)
     {
-        PickedItemAnimation p = AddObject<PickedItemAnimation>("PickedItemAnimation", parent, 853, 480, -70);
-        AddSprite("ItemIcon", p.transform, 798, 535, 110, 110, false, -70);
-        p.GrabParticle1 = ParticlePrefab("GrabParticle1");
-        p.GrabParticle2 = ParticlePrefab("GrabParticle2");
-        p.MoveParticle = ParticlePrefab("MoveParticle");
-        p.MoveParticle2 = ParticlePrefab("MoveParticle2");
+        GameObject grab1 = ParticlePrefab("GrabParticle1"), grab2 = ParticlePrefab("GrabParticle2");
+        GameObject move1 = ParticlePrefab("MoveParticle"), move2 = ParticlePrefab("MoveParticle2");
+        for (int i = 0; i < 3; i++)
+        {
+            PickedItemAnimation p = AddObject<PickedItemAnimation>("PickedItemAnimation" + (i + 1), parent, 853, 480, -70);
+            AddSprite("ItemIcon", p.transform, 798, 535, 110, 110, false, -70);
+            p.GrabParticle1 = grab1;
+            p.GrabParticle2 = grab2;
+            p.MoveParticle = move1;
+            p.MoveParticle2 = move2;
+        }
     }
 
     /// <summary>HintEffect: the hint particle prefab and the StartingPosition the particles fly from.</summary>

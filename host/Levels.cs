@@ -9,10 +9,11 @@ public static class Levels
 {
     const float W = GamePrefabs.Width, H = GamePrefabs.Height;
 
-    /// <summary>Registers the "GameMaster" prefab and the "Splash" and "MainMenu" levels with the stand-in.</summary>
+    /// <summary>Registers the "GameMaster" and "HOHUD" prefabs and the "Splash" and "MainMenu" levels with the stand-in.</summary>
     public static void RegisterAll()
     {
         Engine.RegisterPrefab("GameMaster", GamePrefabs.BuildGameMaster);
+        Engine.RegisterPrefab("HOHUD", GamePrefabs.BuildHOHud);
         Engine.RegisterLevel("Splash", BuildSplash);
         Engine.RegisterLevel("MainMenu", () => BuildMainMenu());
     }

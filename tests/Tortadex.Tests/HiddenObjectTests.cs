@@ -1,6 +1,5 @@
-// J29: hidden-object scenes. The HO level (a ScreenMaster holding an HOScreen, its HOIcons and HOItems) and the
-// Resources prefab "HOHUD" (HOHud: slots, tools with their cursors, quit/back/hint buttons, mis-click effect) are
-// built here as the scene and the prefab would hold them.
+// J29: hidden-object scenes. The HO level (a ScreenMaster holding an HOScreen, its HOIcons and HOItems) is built
+// here as the scene would hold it; the HOHUD prefab it loads is the host's.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -11,62 +10,12 @@ public class HiddenObjectTests
 {
     const float W = GamePrefabs.Width, H = GamePrefabs.Height;
 
-    // ---- the HOHUD prefab -------------------------------------------------------------------------------------
-
-    static GameObject BuildHud()
-    {
-        GameObject root = Node("HOHUD", null);
-        HOHud hud = root.AddComponent<HOHud>();
-        Transform t = root.transform;
-        // The mis-click sound asset (2 s long).
-        hud.MisClickSound = Game.Clip("MisClick", 2f);
-        hud.BlackEffect = AddSprite("BlackEffect", t, 0, H, W, H, false, -80).gameObject;
-        hud.PickEffect = Node("PickEffect", null);
-        hud.QuitButton = AddButton("QuitButton", t, 1580, 950, 110, 40, -10);
-        hud.BackTrigger = AddButton("BackTrigger", t, 1580, 900, 110, 40, -10);
-
-        HintButton hint = AddObject<HintButton>("HOHint", t, 20, 120, -10);
-        foreach (string s in new string[] { "hint", "skip", "light_red", "light_green" })
-            AddSprite(s, hint.transform, 20, 120, 110, 110, s == "hint" || s == "skip", -10);
-        hint.Arrow = Node("Arrow", hint.transform, 75, 65, -11);
-        hud.Hint = hint;
-
-        hud.InventorySlots = new HOItemSlot[3];
-        for (int i = 0; i < 3; i++)
-        {
-            float x = 400 + i * 140;
-            HOItemSlot slot = AddObject<HOItemSlot>("Slot" + i, t, x, 120, -10);
-            AddSprite("ClickSlot", slot.transform, x, 120, 110, 110, true, -10);
-            AddText("SlotText", slot.transform, x + 55, 20, -11);
-            hud.InventorySlots[i] = slot;
-        }
-
-        // The toolkit frame: a tool button ("Tool" sprite) and its cursor for each tool type.
-        hud.LeftFrame = Node("LeftFrame", t).AddComponent<HOHudLeftFrame>();
-        Type[] cursors = { typeof(HOMagnifier), typeof(HOSpray), typeof(HOBrush), typeof(HOFlashlight) };
-        string[] names = { "Magnifier", "Blood", "Fingerprint", "Flashlight" };
-        for (int i = 0; i < 4; i++)
-        {
-            float y = 900 - i * 100;
-            HOTool tool = AddObject<HOTool>(names[i] + "Tool", hud.LeftFrame.transform, 10, y, -10);
-            tool.ToolType = (HOTool.HOToolType)i;
-            AddSprite("Tool", tool.transform, 10, y, 80, 80, true, -10);
-            HOToolCursor cursor = (HOToolCursor)Node(names[i] + "Cursor", t).AddComponent(cursors[i]);
-            if (cursor is HOMagnifier)
-                ((HOMagnifier)cursor).Detector = AddSpriteObject<HOMagnifyDetect>("MagnifyDetector", t, 0, H, W, H, true, -90).gameObject;
-            tool.CursorTool = cursor;
-        }
-        Serialize(t);
-        return root;
-    }
-
     // ---- the HO level -----------------------------------------------------------------------------------------
 
     /// <summary>Walks from the location "Street" (loaded first if it isn't) into the HO level "HO_Test": an HOScreen
-    /// "HO" (PreviousLocation "Street") over a full-screen background, filled by content; registers the HUD prefab.</summary>
+    /// "HO" (PreviousLocation "Street") over a full-screen background, filled by content.</summary>
     static HOScreen Scene(string script, Action<HOScreen> content)
     {
-        Engine.RegisterPrefab("HOHUD", BuildHud);
         Engine.RegisterLevel("HO_Test", Levels.Location("HO_Test", script, s =>
         {
             HOScreen ho = AddSpriteObject<HOScreen>("HO", s.transform, 0, H, W, H, true, 100);
@@ -231,7 +180,8 @@ public class HiddenObjectTests
         HOIcon key = null, knife = null, gear = null, coin = null;
         HOItem clock = null;
         ScreenObject place1 = null, place2 = null;
-        HOScreen ho = Scene("Object Key1\n\tOnBlockerClick\n\t\tLog \"blocked\"\nObject Box\n\tOnFailClick\n\t\tLog \"failed\"\n", s =>
+        HOScreen ho = Scene("Object Key1\n\tOnBlockerClick\n\t\tLog \"blocked\"\nObject Box\n\tOnFailClick\n\t\tLog \"failed\"\n"
+            + "Object HO\n\tOnFinish\n\t\tLog \"finished\"\n", s =>
         {
             key = Icon(s, "Key"); knife = Icon(s, "Knife"); gear = Icon(s, "Gear"); coin = Icon(s, "Coin");
             HOItem lid = Item(s, "Lid", null, 100, 500, HOItem.HOItemType.Blocker);
@@ -278,6 +228,16 @@ public class HiddenObjectTests
         Assert.Null(Slot(ho, knife));               // used up
         Assert.True(Find(ho, "Box").Taken);
 
+        Game.Click("Vase");
+        Assert.NotNull(GameObject.Find("Coin1"));
+        Game.Click("Coin1");
+        Game.Click("Hammer");                       // picked up from the screen
+        Assert.Equal(HOScreen.HOState.Item, ho.State);
+        Game.Click("Nail");
+        Game.Seconds(3);
+        Assert.True(Find(ho, "Nail").Taken);
+        Assert.Null(GameObject.Find("Hammer"));     // used up
+
         Game.Click("Gear1");
         Game.Click("Gear2");
         Game.Seconds(3);
@@ -289,21 +249,12 @@ public class HiddenObjectTests
         Assert.False(clock.Taken);
         Assert.Equal("", SlotText(gearSlot));
         Game.Click(gearSlot.name);
-        Game.Click("Clock");
+        Game.Click("Clock");                        // the assembly is the scene's last act
         Game.Seconds(1);
         Assert.True(place2.IsEnabled);
         Assert.True(clock.Taken);
-        Assert.Null(Slot(ho, gear));
-        Game.Click("Vase");
-        Assert.NotNull(GameObject.Find("Coin1"));
-        Game.Click("Coin1");
-        Game.Click("Hammer");                       // picked up from the screen
-        Assert.Equal(HOScreen.HOState.Item, ho.State);
-        Game.Click("Nail");
-        Game.Seconds(3);
-        Assert.True(Find(ho, "Nail").Taken);
-        Assert.Null(GameObject.Find("Hammer"));     // used up
         Assert.True(ho.HUD.IsEmpty);
+        Assert.True(Game.Logged("TMP:finished"));
     }
 
     [Fact]

@@ -196,7 +196,7 @@ public class LocationPlayTests
         // 5 coins: stacks of 3 and 2; 4 removed, newest first: 1 left; the unique key once; bogus refused
         Assert.Equal(new[] { "coin1", "key1" }, GM.Inventory.Items.Select(i => i.ItemID + i.Count));
         Assert.True(Game.Logged("bogus is not valid inventory item type!"));
-        Assert.DoesNotContain(Game.Log, l => l.StartsWith("Exception")); // two picks while the pick animation is busy
+        Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<PickedItemAnimation>().Length); // coin and key fly at once
         Game.Click("Purse"); // fills the first stack up to 3, then a new stack
         Assert.Equal(new[] { "coin3", "key1", "coin2" }, GM.Inventory.Items.Select(i => i.ItemID + i.Count));
         Assert.Equal("coin", GM.InventoryHUD.Slots[2].CurrentItem?.ItemID);
@@ -449,20 +449,6 @@ public class LocationPlayTests
     public void J15_EscapeClosesTheZoomOfAnHOScreen()
     {
         Reset();
-        Engine.RegisterPrefab("HOHUD", () => // the HO HUD as far as HOScreen reaches it with no HO items
-        {
-            HOHud hud = AddObject<HOHud>("HOHUD", null);
-            hud.BlackEffect = Node("BlackEffect", hud.transform);
-            hud.QuitButton = AddButton("QuitButton", hud.transform, 1580, 950);
-            hud.BackTrigger = AddButton("BackTrigger", hud.transform, 1580, 900);
-            hud.Hint = AddObject<HintButton>("HOHint", hud.transform);
-            foreach (string n in new[] { "hint", "skip", "light_red", "light_green" }) AddSprite(n, hud.Hint.transform, 20, 120, 110, 110);
-            hud.Hint.Arrow = Node("Arrow", hud.Hint.transform);
-            hud.InventorySlots = new HOItemSlot[0];
-            hud.LeftFrame = AddObject<HOHudLeftFrame>("LeftFrame", hud.transform);
-            Serialize(hud.transform);
-            return hud.gameObject;
-        });
         ZoomView zoom = null;
         Loc("HO_Room", ZoomScript, s =>
         {

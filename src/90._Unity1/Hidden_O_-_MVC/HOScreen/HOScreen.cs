@@ -165,7 +165,7 @@ public class HOScreen : ScreenObject
         {
             CheckRequiredItem(item.RequiredItem);
         }
-        if (item.AssemblyScreenItems.Length > 0)
+        if (usedItem != null)
         {
             CheckRequiredItem(usedItem);
             return false;
