@@ -7,21 +7,15 @@ namespace UnityEngine
     {
         private float m_Time;
         private float m_Value;
-        private float m_InTangent;
-        private float m_OutTangent;
 
         public Keyframe(float time, float value)
         {
             m_Time = time;
             m_Value = value;
-            m_InTangent = 0f;
-            m_OutTangent = 0f;
         }
 
         public float time { get { return m_Time; } set { m_Time = value; } }
         public float value { get { return m_Value; } set { m_Value = value; } }
-        public float inTangent { get { return m_InTangent; } set { m_InTangent = value; } }
-        public float outTangent { get { return m_OutTangent; } set { m_OutTangent = value; } }
     }
 
     [Serializable]
@@ -33,10 +27,6 @@ namespace UnityEngine
         {
             m_Keys = keys == null ? new Keyframe[0] : (Keyframe[])keys.Clone();
             Array.Sort(m_Keys, (p, q) => p.time.CompareTo(q.time));
-        }
-
-        public AnimationCurve() : this(new Keyframe[0])
-        {
         }
 
         // Clamped outside the keys (Unity's default wrap mode); cubic Hermite between keys.
@@ -54,11 +44,8 @@ namespace UnityEngine
             if (dt <= 0f) return k1.value;
             float s = (time - k0.time) / dt;
             float s2 = s * s, s3 = s2 * s;
-            float m0 = k0.outTangent * dt;
-            float m1 = k1.inTangent * dt;
-            if (float.IsInfinity(m0) || float.IsInfinity(m1)) return k0.value;   // stepped key
-            return (2f * s3 - 3f * s2 + 1f) * k0.value + (s3 - 2f * s2 + s) * m0
-                 + (-2f * s3 + 3f * s2) * k1.value + (s3 - s2) * m1;
+            return (2f * s3 - 3f * s2 + 1f) * k0.value
+                 + (-2f * s3 + 3f * s2) * k1.value;
         }
     }
 }

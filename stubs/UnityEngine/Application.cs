@@ -1,15 +1,12 @@
 // Stand-in for the Unity engine, written for this project: Application (paths, platform, Quit, OpenURL, LoadLevel, log event).
 using System;
-using System.IO;
 
 namespace UnityEngine
 {
     public enum RuntimePlatform
     {
-        OSXEditor = 0,
         OSXPlayer = 1,
         WindowsPlayer = 2,
-        WindowsEditor = 7,
         IPhonePlayer = 8,
         Android = 11,
         LinuxPlayer = 13
@@ -18,7 +15,6 @@ namespace UnityEngine
     public enum LogType
     {
         Error = 0,
-        Assert = 1,
         Warning = 2,
         Log = 3,
         Exception = 4
@@ -41,40 +37,21 @@ namespace UnityEngine
             if (handler != null) handler(condition, stackTrace, type);
         }
 
-        // Default: the checkout's src/Assets, found by walking up from the program's folder.
         // The setter is part of the host interface of the stand-in (Unity has none).
         public static string dataPath
         {
             get
             {
-                if (dataPathValue == null) dataPathValue = FindDataPath();
                 return dataPathValue;
             }
             set { dataPathValue = value == null ? null : value.Replace('\\', '/').TrimEnd('/'); }
         }
 
-        private static string FindDataPath()
-        {
-            DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory);
-            while (dir != null)
-            {
-                string candidate = Path.Combine(dir.FullName, "src", "Assets");
-                if (Directory.Exists(candidate)) return candidate.Replace('\\', '/');
-                dir = dir.Parent;
-            }
-            return Path.Combine(AppContext.BaseDirectory, "Assets").Replace('\\', '/');
-        }
-
-        // Default: a folder under the system temp folder. The setter is part of the host interface of the stand-in.
+        // The setter is part of the host interface of the stand-in.
         public static string persistentDataPath
         {
             get
             {
-                if (persistentDataPathValue == null)
-                {
-                    persistentDataPathValue = Path.Combine(Path.GetTempPath(), "Tortadex", "persistent").Replace('\\', '/');
-                }
-                Directory.CreateDirectory(persistentDataPathValue);
                 return persistentDataPathValue;
             }
             set { persistentDataPathValue = value == null ? null : value.Replace('\\', '/').TrimEnd('/'); }

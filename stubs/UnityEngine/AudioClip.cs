@@ -158,9 +158,7 @@ namespace UnityEngine
                     }
                     else if (id == "data")
                     {
-                        // A streamed writer may leave the size open; the rest of the file is then the data.
-                        dataSize = (size == 0 || size == 0xFFFFFFFF || file.Position + size > file.Length)
-                            ? file.Length - file.Position : size;
+                        dataSize = size;
                         if (channels > 0)
                             break;
                     }

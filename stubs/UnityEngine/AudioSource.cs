@@ -37,16 +37,6 @@ namespace UnityEngine
             get { return _loop; }
             set
             {
-                if (value == _loop)
-                    return;
-                if (_playing && _loop)
-                {
-                    // Leaving a loop: play on from the current point in the clip to its end.
-                    float length = ClipLength;
-                    float now = Position;
-                    _position = length > 0f ? now % length : 0f;
-                    _since = Time.time;
-                }
                 _loop = value;
             }
         }

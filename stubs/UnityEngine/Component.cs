@@ -1,6 +1,4 @@
 // Stand-in for the Unity engine, written for this project: Component and Behaviour.
-using System;
-
 namespace UnityEngine
 {
     public class Component : Object
@@ -26,8 +24,6 @@ namespace UnityEngine
         public T[] GetComponents<T>() { return owner.GetComponents<T>(); }
 
         public T GetComponentInChildren<T>() { return owner.GetComponentInChildren<T>(); }
-
-        public Component GetComponentInChildren(Type type) { return owner.GetComponentInChildren(type); }
 
         public T[] GetComponentsInChildren<T>() { return owner.GetComponentsInChildren<T>(false); }
 

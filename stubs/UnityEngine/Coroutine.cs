@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine, written for this project: Coroutine, YieldInstruction, WaitForSeconds, WaitForEndOfFrame.
+// Stand-in for the Unity engine, written for this project: Coroutine, YieldInstruction, WaitForEndOfFrame.
 using System.Collections;
 
 namespace UnityEngine
@@ -14,19 +14,8 @@ namespace UnityEngine
         internal bool done;
         internal Coroutines.Wait wait;
         internal int yieldFrame;
-        internal float resumeTime;
-        internal Coroutine child;
-        internal object poll;
-        internal Coroutine parent;   // a coroutine waiting for this one
 
         internal Coroutine() { }
-    }
-
-    public sealed class WaitForSeconds : YieldInstruction
-    {
-        internal float seconds;
-
-        public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
 
     public sealed class WaitForEndOfFrame : YieldInstruction

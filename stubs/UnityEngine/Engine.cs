@@ -99,8 +99,6 @@ namespace UnityEngine
         // 0 left, 1 right, 2 middle; the change shows as Down/Up on the next frame.
         public static void SetMouseButton(int button, bool down) { Input.SetMouseButton(button, down); }
 
-        public static void SetKey(KeyCode key, bool down) { Input.SetKey(key, down); }
-
         // Held during the next frame only (Down on it, Up on the one after).
         public static void PressKey(KeyCode key) { Input.PressKey(key); }
 

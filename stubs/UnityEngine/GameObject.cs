@@ -63,11 +63,6 @@ namespace UnityEngine
         // Runs Awake then OnEnable before returning when the object is active (deferred otherwise, as in Unity).
         public Component AddComponent(Type componentType)
         {
-            if (componentType == null || !typeof(Component).IsAssignableFrom(componentType) || componentType.IsAbstract)
-            {
-                Debug.LogError("AddComponent: " + componentType + " is not a component type");
-                return null;
-            }
             if (componentType == typeof(Transform)) return transform;
             foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
             {
@@ -127,11 +122,6 @@ namespace UnityEngine
             return null;
         }
 
-        public T[] GetComponentsInChildren<T>()
-        {
-            return GetComponentsInChildren<T>(false);
-        }
-
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
             List<T> list = new List<T>();
@@ -143,24 +133,10 @@ namespace UnityEngine
             return list.ToArray();
         }
 
-        // The first active object with this name ("a/b" paths search below the root "a").
+        // The first active object with this name.
         public static GameObject Find(string name)
         {
             if (name == null) return null;
-            if (name.IndexOf('/') >= 0)
-            {
-                string path = name.TrimStart('/');
-                int slash = path.IndexOf('/');
-                string rootName = slash < 0 ? path : path.Substring(0, slash);
-                foreach (GameObject go in Scene.SceneObjects())
-                {
-                    if (go.transform.parentTransform != null || go.name != rootName || !go.activeInHierarchy) continue;
-                    if (slash < 0) return go;
-                    Transform t = go.transform.Find(path.Substring(slash + 1));
-                    if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
-                }
-                return null;
-            }
             foreach (GameObject go in Scene.SceneObjects())
             {
                 if (go.name == name && go.activeInHierarchy) return go;

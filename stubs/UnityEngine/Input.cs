@@ -12,7 +12,6 @@ namespace UnityEngine
         private static bool[] buttonsBefore = new bool[3];  // during the previous frame
         private static bool[] buttonsDown = new bool[3];
         private static bool[] buttonsUp = new bool[3];
-        private static HashSet<KeyCode> keysSet = new HashSet<KeyCode>();
         private static HashSet<KeyCode> keysPressedOnce = new HashSet<KeyCode>();
         private static HashSet<KeyCode> keys = new HashSet<KeyCode>();
         private static HashSet<KeyCode> keysBefore = new HashSet<KeyCode>();
@@ -47,7 +46,6 @@ namespace UnityEngine
             buttonsBefore = new bool[3];
             buttonsDown = new bool[3];
             buttonsUp = new bool[3];
-            keysSet = new HashSet<KeyCode>();
             keysPressedOnce = new HashSet<KeyCode>();
             keys = new HashSet<KeyCode>();
             keysBefore = new HashSet<KeyCode>();
@@ -63,12 +61,6 @@ namespace UnityEngine
             if (button >= 0 && button < 3) buttonsSet[button] = down;
         }
 
-        internal static void SetKey(KeyCode key, bool down)
-        {
-            if (down) keysSet.Add(key);
-            else keysSet.Remove(key);
-        }
-
         internal static void PressKey(KeyCode key) { keysPressedOnce.Add(key); }
 
         internal static void SetInputString(string s) { typedNext += s ?? ""; }
@@ -81,8 +73,7 @@ namespace UnityEngine
                 buttonsDown[i] = buttons[i] && !buttonsBefore[i];
                 buttonsUp[i] = !buttons[i] && buttonsBefore[i];
             }
-            keys = new HashSet<KeyCode>(keysSet);
-            keys.UnionWith(keysPressedOnce);
+            keys = new HashSet<KeyCode>(keysPressedOnce);
             keysPressedOnce.Clear();
             keysDown = new HashSet<KeyCode>(keys);
             keysDown.ExceptWith(keysBefore);

@@ -31,11 +31,6 @@ namespace UnityEngine
             return m;
         }
 
-        internal static bool Has(MonoBehaviour mb, string message)
-        {
-            return Find(mb.GetType(), message) != null;
-        }
-
         // An exception in a message is logged and the frame goes on, as in Unity.
         internal static void Send(MonoBehaviour mb, string message)
         {

@@ -92,16 +92,6 @@ namespace UnityEngine
             return (float)v;
         }
 
-        internal static Vector3 Rotate(Quaternion q, Vector3 v)
-        {
-            float[] m = new float[9];
-            q.ToMatrix(m);
-            return new Vector3(
-                m[0] * v.x + m[1] * v.y + m[2] * v.z,
-                m[3] * v.x + m[4] * v.y + m[5] * v.z,
-                m[6] * v.x + m[7] * v.y + m[8] * v.z);
-        }
-
         public override string ToString()
         {
             return string.Format(System.Globalization.CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1}, {3:F1})", x, y, z, w);

@@ -7,10 +7,7 @@ namespace UnityEngine
 
         public static int Range(int min, int max)
         {
-            if (min < max) return rng.Next(min, max);
-            if (min == max) return min;
-            // Unity: for max < min the result lies in (max, min]
-            return min - rng.Next(0, min - max);
+            return rng.Next(min, max);
         }
 
         public static float Range(float min, float max)

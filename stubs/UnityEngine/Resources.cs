@@ -130,10 +130,6 @@ namespace UnityEngine
             {
                 Scene.AssetDepth--;
             }
-            if (go != null && !go.isAsset)
-            {
-                Debug.LogError("Prefab builder for '" + path + "' returned a scene object");
-            }
             return go;
         }
 

@@ -187,11 +187,6 @@ namespace UnityEngine
             if (obj == null) return;
             GameObject go = obj as GameObject;
             if (go != null) { DestroyGameObject(go); return; }
-            if (obj is Transform)
-            {
-                Debug.LogError("Destroying the Transform component is not allowed; destroy its GameObject instead.", obj);
-                return;
-            }
             Component c = obj as Component;
             if (c != null)
             {

@@ -5,18 +5,15 @@ namespace UnityEngine
     {
         private int m_Width;
         private int m_Height;
-        private int m_RefreshRate;
 
         internal Resolution(int width, int height)
         {
             m_Width = width;
             m_Height = height;
-            m_RefreshRate = 60;
         }
 
         public int width { get { return m_Width; } set { m_Width = value; } }
         public int height { get { return m_Height; } set { m_Height = value; } }
-        public int refreshRate { get { return m_RefreshRate; } set { m_RefreshRate = value; } }
     }
 
     public sealed class Screen

@@ -95,15 +95,6 @@ namespace UnityEngine
             if (type == typeof(bool))
             {
                 if (el.ValueKind == JsonValueKind.True || el.ValueKind == JsonValueKind.False) value = el.GetBoolean();
-                else if (el.ValueKind == JsonValueKind.Number) value = el.GetDouble() != 0.0;
-                else if (el.ValueKind == JsonValueKind.String) value = bool.Parse(el.GetString());
-                else return false;
-                return true;
-            }
-            if (type.IsEnum)
-            {
-                if (el.ValueKind == JsonValueKind.Number) value = Enum.ToObject(type, el.GetInt64());
-                else if (el.ValueKind == JsonValueKind.String) value = Enum.Parse(type, el.GetString(), true);
                 else return false;
                 return true;
             }
@@ -115,7 +106,6 @@ namespace UnityEngine
                     if (type != typeof(float) && type != typeof(double) && el.TryGetInt64(out l)) value = Convert.ChangeType(l, type, CultureInfo.InvariantCulture);
                     else value = Convert.ChangeType(el.GetDouble(), type, CultureInfo.InvariantCulture);
                 }
-                else if (el.ValueKind == JsonValueKind.String) value = Convert.ChangeType(el.GetString(), type, CultureInfo.InvariantCulture);
                 else return false;
                 return true;
             }
@@ -137,7 +127,7 @@ namespace UnityEngine
                 value = list;
                 return true;
             }
-            if ((type.IsValueType && !type.IsPrimitive) || IsSerializableClass(type))
+            if (IsSerializableClass(type))
             {
                 if (el.ValueKind != JsonValueKind.Object || depth >= MaxDepth) return false;
                 object o = Cloner.CreateInstance(type);

@@ -13,7 +13,6 @@ namespace UnityEngine
         public TextAsset(string text)
         {
             textValue = text ?? "";
-            data = Encoding.UTF8.GetBytes(textValue);
         }
 
         internal TextAsset(byte[] bytes, string name)
@@ -34,8 +33,6 @@ namespace UnityEngine
                 return textValue;
             }
         }
-
-        public byte[] bytes { get { return data; } }
 
         public override string ToString() { return text; }
     }

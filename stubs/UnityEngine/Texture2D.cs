@@ -16,8 +16,6 @@ namespace UnityEngine
         // The format and mipmap flag change nothing here: pixels are kept as Color.
         public Texture2D(int width, int height, TextureFormat format, bool mipmap)
         {
-            if (width < 0 || height < 0)
-                throw new ArgumentException("Texture2D size must not be negative");
             _width = width;
             _height = height;
             _pixels = new Color[width * height];
@@ -48,18 +46,12 @@ namespace UnityEngine
 
         public void SetPixels(Color[] colors, int miplevel)
         {
-            if (colors == null || colors.Length != _pixels.Length)
-                throw new ArgumentException("SetPixels: array size " + (colors == null ? 0 : colors.Length) + " does not match texture size " + _pixels.Length);
             Array.Copy(colors, _pixels, _pixels.Length);
         }
 
         // The block (x, y, blockWidth, blockHeight) from colors, row-major from its bottom row.
         public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors)
         {
-            if (x < 0 || y < 0 || blockWidth < 0 || blockHeight < 0 || x + blockWidth > _width || y + blockHeight > _height)
-                throw new ArgumentException("SetPixels: block " + x + "," + y + " " + blockWidth + "x" + blockHeight + " is outside the " + _width + "x" + _height + " texture");
-            if (colors == null || colors.Length < blockWidth * blockHeight)
-                throw new ArgumentException("SetPixels: array is smaller than the block");
             for (int row = 0; row < blockHeight; row++)
                 Array.Copy(colors, row * blockWidth, _pixels, (y + row) * _width + x, blockWidth);
         }

@@ -103,14 +103,6 @@ namespace UnityEngine
         internal void SetParentKeepWorld(Transform newParent)
         {
             if ((object)newParent == parentTransform) return;
-            for (Transform t = newParent; t != null; t = t.parentTransform)
-            {
-                if ((object)t == this)
-                {
-                    Debug.LogError("Can't make " + name + " a child of its own descendant " + newParent.name, this);
-                    return;
-                }
-            }
             Vector3 worldPos = position;
             Quaternion worldRot = WorldRotation;
             Vector3 worldScale = LossyScale;
@@ -159,23 +151,15 @@ namespace UnityEngine
 
         public int childCount { get { return children.Count; } }
 
-        // Direct child by name, or a path "a/b/c" below this transform.
+        // Direct child by name.
         public Transform Find(string name)
         {
             if (name == null) return null;
-            Transform cur = this;
-            foreach (string part in name.Split('/'))
+            foreach (Transform c in children)
             {
-                if (part.Length == 0) continue;
-                Transform next = null;
-                foreach (Transform c in cur.children)
-                {
-                    if (c.IsAlive && c.name == part) { next = c; break; }
-                }
-                if (next == null) return null;
-                cur = next;
+                if (c.IsAlive && c.name == name) return c;
             }
-            return cur;
+            return null;
         }
 
         public Transform FindChild(string name) { return Find(name); }

@@ -182,6 +182,7 @@ public class MediaTests
         Assert.True(Game.Logged("TMP:own audio"));
 
         Game.Click("Bell");
+        Game.Frames(1); // the yielded WWW resumes the video's coroutine on the next frame
         Assert.True(Game.Logged("Error while loading video file"));
         Assert.False(FSMoviePlayer.IsPlaying);
         Assert.True(Game.Logged("TMP:went on"));

@@ -56,7 +56,7 @@ public class PsdImportTests : IDisposable
 
         Assert.Equal("room", root.name);
         Assert.Same(atlas, root.GetComponent<ScreenMaster>().SourceAtlas);
-        Sprite book = root.transform.Find("shelf/book").GetComponent<Sprite>();
+        Sprite book = root.transform.Find("shelf").Find("book").GetComponent<Sprite>();
         Assert.Same(atlas.FindByName("room//shelf/book"), book.spriteTexture);
         Assert.Equal(("room//shelf/book", 10f, 12f), (book.PSDSourceLayer, book.Width, book.Height));
         // x = left, y = canvas height - top (y up), z = order from the top layer
