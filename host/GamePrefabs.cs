@@ -63,13 +63,7 @@ public static class GamePrefabs
         hud.QuitButton = AddButton("QuitButton", t, 1580, 950, 110, 40, -10);
         hud.BackTrigger = AddButton("BackTrigger", t, 1580, 900, 110, 40, -10);
 
-        HintButton hint = AddObject<HintButton>("HOHint", t, 20, 120, -10);
-        foreach (string s in new string[] { "hint", "skip", "light_red", "light_green" })
-        {
-            AddSprite(s, hint.transform, 20, 120, 110, 110, s == "hint" || s == "skip", -10);
-        }
-        hint.Arrow = Node("Arrow", hint.transform, 75, 65, -11);
-        hud.Hint = hint;
+        hud.Hint = AddHintButton("HOHint", t, -10);
 
         hud.InventorySlots = new HOItemSlot[3];
         for (int i = 0; i < 3; i++)
@@ -166,13 +160,7 @@ public static class GamePrefabs
         a.ItemSceneClose = AddButton("ItemSceneClose", t, 1600, 940, 90, 40, -5);
         a.HudLocker = AddToggle("HudLocker", bar, 1660, 175, 30, 30, -2);
 
-        HintButton hint = AddObject<HintButton>("Hint", bar, 20, 120, -2);
-        foreach (string s in new string[] { "hint", "skip", "light_red", "light_green" })
-        {
-            AddSprite(s, hint.transform, 20, 120, 110, 110, s == "hint" || s == "skip", -2);
-        }
-        hint.Arrow = Node("Arrow", hint.transform, 75, 65, -3);
-        a.Hint = hint;
+        a.Hint = AddHintButton("Hint", bar, -2);
 
         ClueButton clue = AddObject<ClueButton>("ClueButton", bar, 140, 120, -2);
         AddSprite("clickable_area", clue.transform, 140, 120, 90, 90, true, -2);
@@ -338,6 +326,18 @@ public static class GamePrefabs
         AddButton("button_pageclose", t, 1390, 875, 50, 50, -51);
         AddButton("button_pageleft", t, 280, 160, 60, 50, -51);
         AddButton("button_pageright", t, 1370, 160, 60, 50, -51);
+    }
+
+    /// <summary>A HintButton (the HUD's and the HO HUD's): its hint, skip and light sprites and the Arrow.</summary>
+    static HintButton AddHintButton(string name, Transform parent, float z)
+    {
+        HintButton hint = AddObject<HintButton>(name, parent, 20, 120, z);
+        foreach (string s in new string[] { "hint", "skip", "light_red", "light_green" })
+        {
+            AddSprite(s, hint.transform, 20, 120, 110, 110, s == "hint" || s == "skip", z);
+        }
+        hint.Arrow = Node("Arrow", hint.transform, 75, 65, z - 1);
+        return hint;
     }
 
     /// <summary>The PickedItemAnimation pool (each one joins it in Awake; Play takes a free one): one for each kind of
