@@ -196,6 +196,7 @@ public class LocationPlayTests
         // 5 coins: stacks of 3 and 2; 4 removed, newest first: 1 left; the unique key once; bogus refused
         Assert.Equal(new[] { "coin1", "key1" }, GM.Inventory.Items.Select(i => i.ItemID + i.Count));
         Assert.True(Game.Logged("bogus is not valid inventory item type!"));
+        Assert.DoesNotContain(Game.Log, l => l.StartsWith("Exception")); // two picks in one event
         Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<PickedItemAnimation>().Length); // coin and key fly at once
         Game.Click("Purse"); // fills the first stack up to 3, then a new stack
         Assert.Equal(new[] { "coin3", "key1", "coin2" }, GM.Inventory.Items.Select(i => i.ItemID + i.Count));
