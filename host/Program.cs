@@ -166,8 +166,15 @@ public static class Program
     /// its sprite or its renderer's bounds, through the game's GUI camera.</summary>
     public static Vector3? ScreenPointOf(string name)
     {
-        GameObject go = GameObject.Find(name);
-        if (go == null) return null;
+        // A path "a/b/c": the first part in the scene, each following one under the last.
+        string[] parts = name.Split('/');
+        GameObject go = GameObject.Find(parts[0]);
+        for (int i = 1; i < parts.Length && go != null; i++)
+        {
+            Transform child = go.transform.Find(parts[i]);
+            go = child != null ? child.gameObject : null;
+        }
+        if (go == null || !go.activeInHierarchy) return null;
         Vector3 world = go.transform.position;
         ScreenObject so = go.GetComponent<ScreenObject>();
         Sprite spr = go.GetComponent<Sprite>();

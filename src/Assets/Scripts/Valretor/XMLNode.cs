@@ -155,9 +155,10 @@ public class XMLNode
         AddString(name, value.ToString(CultureInfo.InvariantCulture));
     }
 
+    /// <summary>Seven significant digits, as Unity's runtime writes a float: 0.6 + 0.1 is saved as 0.7.</summary>
     public void AddFloat(string name, float value)
     {
-        AddString(name, value.ToString("R", CultureInfo.InvariantCulture));
+        AddString(name, value.ToString("G7", CultureInfo.InvariantCulture));
     }
     #endregion
 
