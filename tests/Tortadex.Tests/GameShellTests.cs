@@ -57,9 +57,8 @@ Object Lamp
     }
 
     static void Type(string text) { Engine.SetInputString(text); Game.Frames(2); }
-    // A sub-object of the options dialogue, looked up as the dialogue does, and a click on it.
+    // A sub-object of the options dialogue, looked up as the dialogue does.
     static ScreenObject Option(string name) { return UnityEngine.Object.FindObjectOfType<OptionsDialogue>().GetSubobject(name); }
-    static void ClickOn(ScreenObject so) { Game.ClickAt(SceneCamera.Instance.GUICamera.WorldToScreenPoint(so.GetClickable.Center)); }
     static string Welcome() { return GameObject.Find("PlayerName").GetComponent<ScreenText>().Text; }
     static bool Shown(string name) { return GameObject.Find(name) != null; }
     static string MessageTitle() { return GameObject.Find("header_area").GetComponent<ScreenText>().Text; }
@@ -210,7 +209,7 @@ Object Lamp
 
         Game.Click("OptionsButton");
         Assert.True(OptionsDialogue.IsActive);
-        ClickOn(Option("close_button"));
+        Game.Click("GameMaster(Clone)/OptionsDialogue/close_button");
         Assert.True(Shown("PlayButton"));
 
         foreach (string b in new[] { "BonusButton", "CreditsButton" })
@@ -253,8 +252,8 @@ Object Lamp
     {
         Boot();
         Game.Click("OptionsButton");
-        ClickOn(((Slider)Option("slider")).Right);
-        ClickOn(((Slider)Option("slider2")).Left);
+        Game.Click("GameMaster(Clone)/OptionsDialogue/slider/right");
+        Game.Click("GameMaster(Clone)/OptionsDialogue/slider2/left");
         Game.Click("toggle1");
         Game.Click("toggle2");
         Game.Click("toggle3");
@@ -298,7 +297,7 @@ Object Lamp
         Camera cam = SceneCamera.Instance.GUICamera;
         Game.ClickAt(cam.WorldToScreenPoint(new Vector3(r.xMin + r.width / 4, r.center.y, 0)));
         Assert.Equal(0.25f, MusicManager.MusicVolume, 2);
-        for (int i = 0; i < 3; i++) ClickOn(music.Left);
+        for (int i = 0; i < 3; i++) Game.Click("GameMaster(Clone)/OptionsDialogue/slider/left");
         Assert.Equal(0f, MusicManager.MusicVolume);              // clamped at 0
         for (int i = 0; i < 3; i++) Game.Click("buttondifficulty");
         Assert.Equal(GameSettings.DifficultyType.Casual, GameSettings.Difficulty); // Casual, Normal, Expert, Casual
