@@ -19,7 +19,7 @@ public class SoundManager : MonoBehaviour {
 	}
 	public static AudioSource VoiceOverSource {
 		get {
-			return _instance.voiceOver;
+			return Instance.voiceOver;
 		}
 	}
 	
@@ -290,7 +290,7 @@ public class SoundManager : MonoBehaviour {
 	protected int FindEmptyChannel() {
 		for(int i = 0; i < mySources.Length; i++) {
 			AudioSource src = mySources[i];
-			if(!src.isPlaying) {
+			if(!src.isPlaying && !currentBatches.Exists(b => b.source == src)) {
 				return i;
 			}
 		}

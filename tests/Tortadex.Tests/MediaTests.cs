@@ -119,6 +119,16 @@ public class MediaTests
         Assert.Equal("Other", Playing(Music));
     }
 
+    [Fact]
+    public void J38_VoiceOverSourceAndFadeInMusicAsFirstCallsCreateTheirManagers()
+    {
+        Game.Reset(Game.Data("Media"));
+        AudioSource voice = SoundManager.VoiceOverSource;
+        Assert.Same(Sfx[9], voice);
+        MusicManager.FadeIn(0.5f, 1f);
+        Assert.NotNull(Music);
+    }
+
     // FSMoviePlayer's subtitle text of the moment.
     static string Subtitle()
     {

@@ -181,13 +181,13 @@ public class FSMoviePlayer : MonoBehaviour {
                 {
                     GameObject MovieManager = new GameObject("Movie player");
                     _instance = MovieManager.AddComponent<FSMoviePlayer>();
+                }
 
-                    Background = Resources.Load("Textures/Black", typeof(Texture2D)) as Texture2D;
+                Background = Resources.Load("Textures/Black", typeof(Texture2D)) as Texture2D;
 
-                    if (Background == null)
-                    {
-                        Debug.LogError("No black texture!");
-                    }
+                if (Background == null)
+                {
+                    Debug.LogError("No black texture!");
                 }
             }
             return _instance;

@@ -5,7 +5,7 @@ public class MusicManager : MonoBehaviour
 
 	//singleton
 	protected static MusicManager _instance;
-	private float zeroTimer;
+	private float zeroTimer = -1.0f;
 	private float fadeInLength;
 	private float fadeInTimer = -1.0f; 
 	
@@ -102,8 +102,8 @@ public class MusicManager : MonoBehaviour
 
     public static void FadeIn(float zeroVolumeLength, float fadeInLength)
     {
-        _instance.zeroTimer = zeroVolumeLength;
-        _instance.fadeInTimer = fadeInLength;
-        _instance.fadeInLength = fadeInLength;
+        Instance.zeroTimer = zeroVolumeLength;
+        Instance.fadeInTimer = fadeInLength;
+        Instance.fadeInLength = fadeInLength;
     }
 }
