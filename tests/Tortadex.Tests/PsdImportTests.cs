@@ -227,6 +227,16 @@ public class PsdImportTests : IDisposable
         }
     }
 
+    [Fact]
+    public void ReadOnlyFileIsOpenedForReading()
+    {
+        string file = Save("ro.psd", Psd(8, 8, new L("x", 0, 0, 8, 8)));
+        File.SetAttributes(file, FileAttributes.ReadOnly);
+        Assert.NotNull(PSDFile.LoadFromFile(file));
+        Assert.Empty(log);
+        File.SetAttributes(file, FileAttributes.Normal);
+    }
+
     private string Save(string name, byte[] bytes)
     {
         string path = Path.Combine(tmp, name);

@@ -127,7 +127,7 @@ namespace PSDImport
 			FileStream input = null;
 			try
 			{
-				input = new FileStream(fileName, FileMode.Open);
+				input = new FileStream(fileName, FileMode.Open, FileAccess.Read);
 			}
 			catch (Exception e)
 			{
@@ -135,9 +135,14 @@ namespace PSDImport
 				return false;
 			}
 
-			bool result = Load(input);
-			input.Close();
-			return result;
+			try
+			{
+				return Load(input);
+			}
+			finally
+			{
+				input.Close();
+			}
 		}
 
 		protected bool Load(Stream stream)
@@ -1226,6 +1231,13 @@ namespace PSDImport
 						if (size != totalBytes)
 						{
 							Debug.LogError("Wrong data decompression.");
+						}
+						if (compression == PSDImageCompression.ZipPrediction)
+						{
+							// undo the prediction: in each row a byte holds its difference to the byte before it
+							for (int i = 0; i < totalBytes; ++i)
+								if (i % bytesPerRow != 0)
+									ImageData[i] += ImageData[i - 1];
 						}
 						break;
 				}
