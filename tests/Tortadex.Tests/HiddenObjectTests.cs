@@ -258,6 +258,35 @@ public class HiddenObjectTests
     }
 
     [Fact]
+    public void AUsableStaysWhileAnAssemblyStillNeedsIt()
+    {
+        Game.Reset();
+        HOIcon knife = null;
+        HOItem clock = null;
+        HOScreen ho = Scene(null, s =>
+        {
+            knife = Icon(s, "Knife");
+            HOItem knife1 = Item(s, "Knife1", knife, 300, 500, HOItem.HOItemType.Usable);
+            Item(s, "Box", Icon(s, "Key"), 400, 500).RequiredItem = knife1;
+            clock = Item(s, "Clock", null, 700, 500);
+            clock.AssemblyItems = new HOItem[] { knife1 };
+            clock.AssemblyScreenItems = new ScreenObject[] { AddSpriteObject<ScreenObject>("KnifePlace", s.transform.parent, 700, 600, 30, 30, false) };
+        });
+        Game.Click("Knife1");
+        Game.Seconds(3);
+        Game.Click(Slot(ho, knife).name);
+        Game.Click("Box");
+        Game.Seconds(3);
+        Assert.True(Find(ho, "Box").Taken);
+        Assert.NotNull(Slot(ho, knife));            // the clock still needs it
+        Game.Click(Slot(ho, knife).name);
+        Game.Click("Clock");
+        Game.Seconds(1);
+        Assert.True(clock.Taken);
+        Assert.Null(Slot(ho, knife));
+    }
+
+    [Fact]
     public void TracesShowUnderTheirToolAndDarknessNeedsTheFlashlight()
     {
         Game.Reset();

@@ -237,8 +237,8 @@ public class HOScreen : ScreenObject
             for (int i = 0; i < item.AssemblyItems.Length; i++)
             {
                 if (item.AssemblyItems[i] == usableItem &&
-                    item.AssemblyScreenItems[i].IsEnabled)
-                    continue;
+                    !item.AssemblyScreenItems[i].IsEnabled)
+                    return true;
             }
         }
         return false;

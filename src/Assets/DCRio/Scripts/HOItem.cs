@@ -82,8 +82,8 @@ public class HOItem : ScreenObject
 				return;
 			}
 
+			AssemblyScreenItems[itemIndex].IsEnabled = true;	// before the report: UsesLeft counts the empty places only
 			HOMaster.ReportItemTaken( this, AssemblyItems[itemIndex] );
-			AssemblyScreenItems[itemIndex].IsEnabled = true;
 			// Any remaining to assemble
 			int n = RemainingItems;
 			if ( n > 0 )
