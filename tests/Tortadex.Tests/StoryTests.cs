@@ -265,6 +265,7 @@ public class StoryTests
 
         Game.Click("Bell");
         Assert.True(Hints.HintManager.Instance.FindActionByID("RingBell").WasUsed);
+        Assert.True(Game.Logged("Attic location id is duplicatd!")); // the data's twice-given location
         Assert.False(Game.Logged("Null action reported")); // NoHint reports nothing
         GameMaster.UpdateSaveGame();
         Assert.Contains("<HintLocation><ID>Office</ID><Used>RingBell;</Used></HintLocation>", Save());

@@ -846,7 +846,7 @@ class HintParser
 			{
 				Debug.LogError(loc.ID + " location id is duplicatd!");
 			}
-			AllLocations.Add(loc.ID, loc);
+			AllLocations[loc.ID] = loc;
 		}
 		
 		return AllLocations;
