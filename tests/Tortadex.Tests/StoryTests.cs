@@ -349,7 +349,7 @@ public class StoryTests
         Assert.False(Shown("ClueButton") || Shown("ChapterText"));
     }
 
-    // "GameMap": block Block0 holds Office, Block1 holds Hall and Attic; each location has its marker sprites.
+    // "GameMap": block Block0 holds Office, Block1 holds Hall and Attic, Block2 Roof; each location has its marker sprites.
     static void RegisterMap()
     {
         Engine.RegisterLevel("GameMap", Levels.Location("GameMap", null, s =>
@@ -364,9 +364,9 @@ public class StoryTests
             gui.PreviousButton = AddButton("Prev", s.transform, 100, 100, 60, 60);
             gui.NextButton = AddButton("Next", s.transform, 1500, 100, 60, 60);
             AddButton("closebutton", s.transform, 1600, 950, 60, 60);
-            gui.AllBlocks = new MapLocationBlock[2];
-            string[][] places = { new[] { "Office" }, new[] { "Hall", "Attic" } };
-            for (int b = 0; b < 2; b++)
+            gui.AllBlocks = new MapLocationBlock[3];
+            string[][] places = { new[] { "Office" }, new[] { "Hall", "Attic" }, new[] { "Roof" } };
+            for (int b = 0; b < 3; b++)
             {
                 gui.AllBlocks[b] = AddObject<MapLocationBlock>("Block" + b, s.transform);
                 gui.AllBlocks[b].MapBlockNameID = "BLOCK_" + b;
@@ -419,6 +419,9 @@ public class StoryTests
 
         Game.Click("Next");
         Assert.True(Shown("OfficePin") && Shown("Office_AA") && !Shown("Office_CL") && !Shown("Block1"));
+        Game.Click("Prev"); // back past the never visited Block2
+        Assert.True(Shown("HallPin") && !Shown("Block0") && !Shown("Block2"));
+        Game.Click("Next");
         Game.Click("OfficePin");
         Game.Seconds(2);
         Assert.Equal("Office", Application.loadedLevelName);

@@ -151,6 +151,10 @@ public class MapGui : ScreenObject
             {
                 block = AllBlocks.Length - 1;
             }
+            while (block != CurrentBlock && !IsBlockUnlocked(block)) // the setter skips locked blocks upward only
+            {
+                block = (block + AllBlocks.Length - 1) % AllBlocks.Length;
+            }
             CurrentBlock = block;
         };
         NextButton.UserClick = (x) =>
