@@ -35,6 +35,10 @@ public class HOToolCursor : ScreenObject
         {
             ActiveParticle.Stop();
         }
+        if (ActiveSound != null)
+        {
+            ActiveSound.Stop();
+        }
     }
 
     protected void MoveAway()

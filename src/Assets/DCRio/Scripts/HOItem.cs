@@ -435,7 +435,7 @@ public class HOItem : ScreenObject
 					float y = InputManager.Instance.MouseY;
 					SceneCamera.Instance.FromScreenSpace( ref x, ref y );
 					
-					if ( MouseDetector.PointAreaTest( x, y ) )
+					if ( MouseDetector != null && MouseDetector.PointAreaTest( x, y ) )
 					{
 						if ( FoundSprite != null )
 							FoundSprite.Hidden = false;

@@ -46,6 +46,8 @@ public class InventoryItem
 		Stackable = source.Stackable;
 		MaxCount = source.MaxCount;
 		Unique = source.Unique;
+		ObjectScene = source.ObjectScene;
+		ExamineOnly = source.ExamineOnly;
 	}
 
 	public string ID;

@@ -2587,6 +2587,8 @@ public class GameMaster : MonoBehaviour
             Instance.CreateNewSave();
 
         GameSettings.SaveSettings(Instance.CurrentSaveData);
+        if (!string.IsNullOrEmpty(SaveFileName))
+            Instance.CurrentSaveData.SaveToFile(SaveFileName);
     }
 
 

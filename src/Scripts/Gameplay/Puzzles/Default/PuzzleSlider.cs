@@ -204,7 +204,7 @@ public class PuzzleSlider : PuzzleBase
             {
                 Debug.LogError("duplicate id for point " + p.ID, p);
             }
-            Points.Add(p.ID, p);
+            Points[p.ID] = p;
             p.PuzzleMaster = this;
         }
 

@@ -48,5 +48,6 @@ public class Clue
         DescriptionID = source.DescriptionID;
         HintID = source.HintID;
         HiddenClue = source.HiddenClue;
+        InventoryIcon = source.InventoryIcon;
     }
 }
