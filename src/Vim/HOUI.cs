@@ -360,7 +360,10 @@ public class HOIcon : ScreenObject
 		{
 			if(MainSprite != null)
 			{
-				ContourSprite.Hidden = !value;
+				if(ContourSprite != null)
+				{
+					ContourSprite.Hidden = !value;
+				}
 				MainSprite.Hidden = value;
 			}
 		}

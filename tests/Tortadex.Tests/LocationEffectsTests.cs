@@ -76,8 +76,26 @@ public class LocationEffectsTests
         Game.Key(KeyCode.Return);
         HudMessage.ShowMessage("Title", "Text", cb, 9, HudMessage.MessageType.OKCANCEL);
         Game.Key(KeyCode.Escape);
-        Assert.Equal("7:CANCEL 8:OK 9:CANCEL ", answers);
+        HudMessage.ShowMessage("Title", "Text", (id, t) => HudMessage.ShowMessage("Sure?", "Text", cb, 10), 11); // its answer asks again
+        Game.Key(KeyCode.Return);
+        Assert.True(HudMessage.IsActive);
+        Game.Key(KeyCode.Return);
+        Assert.Equal("7:CANCEL 8:OK 9:CANCEL 10:OK ", answers);
         Assert.False(PauseDialogue.IsActive); // Escape went to the box only
+    }
+
+    [Fact]
+    public void J16_TextRestylesAndRewrapsToItsResizedSprite()
+    {
+        ScreenText text = null;
+        Play(null, m => text = AddText(AddSprite("Note", m.transform, 300, 600, 100, 100).gameObject.AddComponent<ScreenText>()));
+        text.Text = "one two three four";
+        text.Wrapped = true;
+        Assert.Equal("one two\nthree four", text.MainTextMesh.text); // 8 px a letter: the 100 px sprite holds 12
+        text.Bold = true;
+        Assert.Equal("<b>one two\nthree four</b>", text.MainTextMesh.text);
+        text.SpriteArea.ScreenRectangle = new Rect(300, 400, 200, 200); // wider, same top-left corner
+        Assert.Equal("<b>one two three four</b>", text.MainTextMesh.text);
     }
 
     static string TutorialText
@@ -209,6 +227,9 @@ public class LocationEffectsTests
             Assert.False(glow.Hidden);
             Assert.Equal(1f, shade.SpriteColor.a);
         }
+        shade.Hidden = true;
+        shade.GetFader().SetFade(0, 1, 0); // a fade of no time also sets the object active
+        Assert.False(shade.Hidden);
         Game.Click("Knob");
         Assert.True(glow.Hidden); // hidden at once, after the faded show before
         Assert.True(chest.IsPlaying("open"));
@@ -225,8 +246,8 @@ public class LocationEffectsTests
     [Fact]
     public void J18_HoverColorizerSparkleAndStreamedFrames()
     {
-        MouseHoverObject hover = null; AnimatedSprite hoverAni = null; SpriteColorizer tint = null; StreamedSprite fire = null;
-        Play("Object Door\n\tOnClick\n\t\tAnimation Fire\n", m =>
+        MouseHoverObject hover = null; AnimatedSprite hoverAni = null; SpriteColorizer tint = null; StreamedSprite fire = null, smoke = null;
+        Play("Object Door\n\tOnClick\n\t\tAnimation Fire\n\t\tAnimation Smoke\n", m =>
         {
             AddSpriteObject<Transition>("Exit", m.transform, 1300, 900, 100, 100, true);
             AddSpriteObject<ScreenObject>("Poster", m.transform, 1300, 700, 100, 100, true).DontShowSparkle = true;
@@ -245,13 +266,24 @@ public class LocationEffectsTests
             fire.FrameCount = 3;
             fire.NoAutoPlay = true;
             fire.TargetRenderer = fire.GetComponentInChildren<MeshRenderer>();
+            smoke = AddSpriteObject<StreamedSprite>("Smoke", m.transform, 1100, 400, 100, 100, false);
+            smoke.StreamedPath = "Frames/Fire";
+            smoke.FrameCount = 3;
+            smoke.NoAutoPlay = true;
+            smoke.SpriteAnimation = StreamedSprite.AnimationType.OneShotBackwards;
+            smoke.TargetRenderer = smoke.GetComponentInChildren<MeshRenderer>();
         });
         Func<string> fireFrame = () => fire.TargetRenderer.material.mainTexture.name;
+        Func<string> smokeFrame = () => smoke.TargetRenderer.material.mainTexture.name;
         Assert.Equal("Fire00000", fireFrame()); // its first frame from the start
+        Assert.Equal("Fire00002", smokeFrame()); // a backwards one starts from its last
         Game.Click("Door");
         Assert.Equal("Fire00000", fireFrame());
+        Assert.Equal("Fire00002", smokeFrame());
         Game.Seconds(0.12f);
         Assert.Equal("Fire00001", fireFrame());
+        Assert.Equal("Fire00001", smokeFrame());
+        Assert.True(smoke.IsEnabled && smoke.Playing);
         Game.Seconds(0.22f);
         Assert.Equal("Fire00000", fireFrame()); // looped
 

@@ -502,6 +502,7 @@ public class ScreenMaster : MonoBehaviour
                 if (first.meshRenderer == second.meshRenderer && first.meshRenderer != null)
                 {
                     Debug.LogError(first.name + " is sharing renderer with " + second.name, first);
+                    bugs++;
                 }
 
                 if (ff != null)
@@ -510,10 +511,12 @@ public class ScreenMaster : MonoBehaviour
                     if (ff == sf)
                     {
                         Debug.LogError(first.name + " is sharing meshfilter with " + second.name, first);
+                        bugs++;
                     }
                     if (sf != null && ff.sharedMesh == sf.sharedMesh)
                     {
                         Debug.LogError(first.name + " is sharing mesh with " + second.name, first);
+                        bugs++;
                     }
                 }
             }

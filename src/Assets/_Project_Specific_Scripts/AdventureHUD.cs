@@ -144,7 +144,10 @@ public class AdventureHUD : MonoBehaviour
                 holderTrans.position = pos;
                 
                 if (MouseOnHud || Locked)
+                {
                     state = HudState.Showing;
+                    timer = hideSpeed - timer; // Showing counts its timer the other way
+                }
                 
                 break;
                 

@@ -208,7 +208,7 @@ public class ScreenButton : ScreenObject
             {
                 Hover.Hidden = !MouseHovering;
             }
-            IsPressed = false;
+            _isPressed = false; // the field: the setter would show normal over the hover just set
         }
 
 		base.OnMouseUp(sprite, x, y);

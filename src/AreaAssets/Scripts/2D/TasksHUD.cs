@@ -124,7 +124,8 @@ public class TasksHUD : ScreenObject
                 {
                     if(text == Text)
                     {
-                        timer = time;
+                        if(state == TaskState.FadingIn) messageTimer = time; // timer is the fade's until then
+                        else timer = time;
                         return;
                     }
 

@@ -27,6 +27,9 @@ public class ToggleButton : ScreenObject
 			if(ToggleOn != null)
 			{
 				ToggleOn.Hidden = !value;
+			}
+			if(ToggleOff != null)
+			{
 				ToggleOff.Hidden = value;
 			}
         }
@@ -108,6 +111,9 @@ public class ToggleButton : ScreenObject
 		    if(ToggleOn != null)
 		    {
 			    ToggleOn.Hidden = !_buttonActive;
+		    }
+		    if(ToggleOff != null)
+		    {
 			    ToggleOff.Hidden = _buttonActive;
 		    }
         }

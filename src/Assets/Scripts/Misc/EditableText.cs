@@ -23,6 +23,7 @@ public class EditableText : ScreenObject
 		set
 		{
 			_focus = value;
+			if (!value) showCarret = false; // Update no longer blinks it away
 		}
 	}
 	

@@ -71,9 +71,11 @@ public class HudMessage : ScreenObject
 	protected void CloseMessageInternal(MessageType type = MessageType.OK)
 	{
 		IsEnabled = false;
-		if (CurrentCallback != null)
+		MessageCallback callback = CurrentCallback;
+		CurrentCallback = null; // before the call: the callback may show a message with a callback of its own
+		if (callback != null)
 		{
-			CurrentCallback(CallbackID, type);
+			callback(CallbackID, type);
 		}
 		
 		switch (type)
@@ -83,8 +85,6 @@ public class HudMessage : ScreenObject
 			case MessageType.CANCEL:
 				break;
 		}
-		
-		CurrentCallback = null;
 	}
 	
 	

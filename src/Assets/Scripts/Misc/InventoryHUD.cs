@@ -230,7 +230,7 @@ public class InventoryHUD : MonoBehaviour
 						}
 						
 						Slots[i].CurrentItem = item;
-						Slots[i].IsEnabled = !HiddenItems.Contains(item.ItemID);
+						Slots[i].IsEnabled = item == null || !HiddenItems.Contains(item.ItemID);
 					}
 					else
 					{

@@ -53,6 +53,7 @@ public class AlphaFader : MonoBehaviour {
         float dist = to - from;
         if (dist == 0 || time == 0)
         {
+            gameObject.SetActive(true); // before the alpha: HideOnZero may hide it again
             CurrentAlpha = to;
             isFading = false;
             return;
@@ -85,7 +86,7 @@ public class AlphaFader : MonoBehaviour {
 			if (targetAlpha == 1.0f)
 			{
                 if (timer > time)
-					timer = time;
+					SetFade(alpha, 1.0f, time); // sooner: a new increment too
 			}
 			else
                 SetFade(alpha, 1.0f, time);
@@ -110,7 +111,7 @@ public class AlphaFader : MonoBehaviour {
 			if (targetAlpha == 0)
 			{
                 if (timer > time)
-					timer = time;
+					SetFade(alpha, 0, time); // sooner: a new increment too
 			}
 			else
 				SetFade(alpha, 0, time);

@@ -121,7 +121,9 @@ public class ScreenText : MonoBehaviour
                 return;
             
             _bold = value;
-            Text = OriginalText;
+            string text = OriginalText;
+            OriginalText = null; // else Text sees no change and keeps the old mesh
+            Text = text;
         }
     }
 
@@ -138,7 +140,9 @@ public class ScreenText : MonoBehaviour
                 return;
 
             _italics = value;
-            Text = OriginalText;
+            string text = OriginalText;
+            OriginalText = null; // else Text sees no change and keeps the old mesh
+            Text = text;
         }
     }
 
@@ -154,7 +158,9 @@ public class ScreenText : MonoBehaviour
                 return;
 
             _wrapped = value;
-			Text = OriginalText;
+            string text = OriginalText;
+            OriginalText = null; // else Text sees no change and keeps the old mesh
+            Text = text;
         }
     }
 
@@ -363,7 +369,7 @@ public class ScreenText : MonoBehaviour
 			else
 			{
 				if (TextBackgroundSprite != null)
-					DestroyImmediate(TextBackgroundSprite);
+					DestroyImmediate(TextBackgroundSprite.gameObject); // the Background object made for it
 				
 				TextBackgroundSprite = null;
 			}
@@ -604,8 +610,8 @@ public class ScreenText : MonoBehaviour
 			break;
 		}
 
-		//don't recenter something that's not moving!
-		if ((MainTransform.position - newPos).sqrMagnitude < 0.01)
+		//don't recenter something that's not moving or resizing!
+		if ((MainTransform.position - newPos).sqrMagnitude < 0.01 && maxWidth == r.width && maxHeight == r.height)
 			return;
 
 		MainTransform.position = newPos;

@@ -89,7 +89,7 @@ public class StreamedSprite : ScreenObject
 		if (SpriteAnimation == AnimationType.OneShotBackwards && CurrentFrame == 0)
 			CurrentFrame = FrameCount;
 		else
-		if (CurrentFrame == FrameCount - 1)
+		if (SpriteAnimation != AnimationType.OneShotBackwards && CurrentFrame == FrameCount - 1)
 			CurrentFrame = 0;
 
 		timer = 0.0f;

@@ -102,9 +102,9 @@ public class SceneCamera : MonoBehaviour
         float yrr = (TortadexProjectSettings.Instance.ScreenHeight - center.y) / hh;
 
         if (zoom > xr) zoom = xr;
-        if (zoom < xrr) zoom = xrr;
+        if (zoom > xrr) zoom = xrr;
         if (zoom > yr) zoom = yr;
-        if (zoom < yrr) zoom = yrr;
+        if (zoom > yrr) zoom = yrr;
 
         zoom = Mathf.Clamp(zoom, 0.9f, 1.0f);
         
@@ -187,7 +187,7 @@ public class SceneCamera : MonoBehaviour
                 zoomTimer = zoomTotalTime;
                 doZoom = false;
             }
-            ZoomOn(zoomX, zoomY, zoomZoom, zoomTimer / zoomTotalTime);
+            ZoomOn(zoomX, zoomY, zoomZoom, doZoom ? zoomTimer / zoomTotalTime : 1f); // done: 1, also for a zero time
         }
         else if (targetAni != null)
         {
