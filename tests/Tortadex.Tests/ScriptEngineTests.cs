@@ -124,6 +124,7 @@ NPC Guard
         refused("Object Door\n    OnClick\n        Log x\n        else\n            Log y", "Else without if on line 3");
         refused("Object Door\n    OnClick\n        else\n            Log y", "Else without if on line 2");
         refused("Object Door\n    OnClick\n        Object Lamp", "Can't define object inside event, line 2");
+        refused("Object Door\n    OnClick\n        Knock\n            Log x", "Can't define event inside event, line 2");
         refused("Object Door\n    OnClick\n        Undefined 1", "Can't locate custom event Undefined in object script Room\\Door");
 
         // Checked after the last line, but reported with the command's own line.
@@ -153,6 +154,9 @@ Object Door
 Object Lamp
     OnClick
         Log ""lamp""
+    State Lit
+        OnClick
+            Log ""lit""
 ");
         Game.Click("Door");
         Assert.Equal(new[] { "closed", "knock" }, Game.Said());
@@ -164,7 +168,7 @@ Object Lamp
         Assert.Equal("Open", Obj<ScreenObject>("Door").CurrentState);
         Assert.False(VM.PendingBlockingAction);
         Game.Click("Lamp");
-        Assert.Equal("lamp", Game.Said().Last());
+        Assert.Equal(new[] { "closed", "knock", "creak", "open", "lamp" }, Game.Said()); // the state's OnClick is only the fallback
     }
 
     [Fact]

@@ -622,6 +622,8 @@ namespace GameCommands
                     throw new System.Exception("Switch list compilation on line " + sourceLine.lineIDX + " failed");
 
             }           
+            else
+                throw new System.Exception("Can't define event inside event, line " + sourceLine.lineIDX);
             return true;
         }
         

@@ -192,6 +192,7 @@ namespace GameCommands
             if (Events.TryGetValue(eventID, out ce))
             {
                 ce.FireEvent(values);
+                return;
             }
 
             //if we cant find event there, try current state
