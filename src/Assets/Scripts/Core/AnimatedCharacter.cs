@@ -9,7 +9,7 @@ public class AnimatedCharacter : MonoBehaviour
 	
 	public static EmotionState ParseEmotion(string emotion)
 	{
-		if (!System.Enum.IsDefined(typeof(EmotionState), emotion))
+		if (System.Array.Find(System.Enum.GetNames(typeof(EmotionState)), n => string.Equals(n, emotion, System.StringComparison.OrdinalIgnoreCase)) == null)
 		{
 			return EmotionState.Unknown;
 		}

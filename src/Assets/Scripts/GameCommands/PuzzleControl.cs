@@ -16,6 +16,8 @@ namespace GameCommands
 		
         public override bool Execute()
         {
+            if (Target == null)
+                return true;
 	 		switch(this.type)
 			{
 				case puzzleType.start:

@@ -26,8 +26,9 @@ namespace GameCommands
             }
             public PrecompiledLine(string line, PrecompiledLine source) : this(source.lineIDX, line)
             {
-                foreach(var i in source.Content)
-                    AddContent(i);
+                if (source.Content != null)
+                    foreach(var i in source.Content)
+                        AddContent(i);
             }
             static char[] parseLineDelimiters = { ' ', ',', '\"' };
 
@@ -158,6 +159,7 @@ namespace GameCommands
             
             PrecompiledLine last = null;
             root.lineIDX = -1;
+            root.Content = new List<PrecompiledLine>();
             
             string[] lines = source.Split(new char[]{'\n'});
             int level = 0;
@@ -422,9 +424,13 @@ namespace GameCommands
                     }
                     break;
                 default:
+                    if (sourceLine.words.Length < 2)
+                        throw new Exception("Cannot add switch list, no argument on line " + sourceLine.lineIDX);
                     co.Argument = sourceLine.words[1];
                     break;
             }
+            if (sourceLine.Content == null)
+                throw new Exception("No branches in switch on line " + sourceLine.lineIDX);
             cl.AddCommand(co);
 
             var old = currentContext;
@@ -690,6 +696,8 @@ namespace GameCommands
                     
                     if(sourceLine.words.Length < 2)
                         throw new System.Exception("Unnamed state on line " + sourceLine.lineIDX);
+                    if(!(currentContext is CodeClass))
+                        throw new System.Exception("Can't define state inside event, line " + sourceLine.lineIDX);
                     
                     var code = CompileSubObject(sourceLine, sourceLine.words[1]);
                     if(code != null)

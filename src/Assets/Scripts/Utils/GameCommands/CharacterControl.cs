@@ -185,22 +185,28 @@ namespace GameCommands
                     }
                     break;
                 case controlType.Stop:
-                    Character.StopDialogue(true);
+                    if (Character != null)
+                        Character.StopDialogue(true);
                     break;
                 case controlType.Start:
-                    Character.Dialogue(false);
+                    if (Character != null)
+                        Character.Dialogue(false);
                     break;
                 case controlType.ForcedStart:
-                    Character.Dialogue(true);
+                    if (Character != null)
+                        Character.Dialogue(true);
                     break;
                 case controlType.Responses:
-                    Character.RefreshResponses(null);
+                    if (Character != null)
+                        Character.RefreshResponses(null);
                     break;
                 case controlType.StopOnNoResponse:
-                    Character.StopIfNoResponse();
+                    if (Character != null)
+                        Character.StopIfNoResponse();
                     break;
                 case controlType.UpdateModel:
-                    Character.UpdateSceneModel();
+                    if (Character != null)
+                        Character.UpdateSceneModel();
                     break;
             }
 

@@ -16,7 +16,8 @@ namespace GameCommands
 
         public override bool Execute()
         {
-            Owner.FireEvent(EventName, Params);
+            if (Owner != null)
+                Owner.FireEvent(EventName, Params);
             return true;
         }
 
@@ -26,7 +27,10 @@ namespace GameCommands
             {
                 OwnerHolder = cc.FindSceneObject<ScreenObject>(words[1]);
                 if (OwnerHolder == null)
+                {
                     Debug.LogError("Couldn't find target for event call " + words[1]);
+                    return;
+                }
 
                 EventName = words[2];
 
@@ -66,8 +70,9 @@ namespace GameCommands
                 Owner = OwnerHolder.CustomScript;
                 if (!CheckOwner())
                 {
-                    foreach (var e in Owner.Events)
-                        Debug.Log(e.Key);
+                    if (Owner != null)
+                        foreach (var e in Owner.Events)
+                            Debug.Log(e.Key);
 
                     Debug.LogWarning("Can't locate custom event " + EventName + " in object script " + OwnerHolder.FullName, OwnerHolder);
                 }
