@@ -327,6 +327,7 @@ namespace GameCommands
                     if(type != typeof(ZoomView))
                         Debug.LogWarning("Object " + surObj.FullName + " is supposed to be zoom view object, but is "+ surObj.GetType().Name + " - source line " + sourceLine.lineIDX);
                     break;
+                case "Character":
                 case "NPC":
                     if(type != typeof(NPC))
                         Debug.LogWarning("Object " + surObj.FullName + " is supposed to be NPC object, but is "+ surObj.GetType().Name + " - source line " + sourceLine.lineIDX);
