@@ -1,4 +1,4 @@
-// J27 (NPC dialogue) and J28 (character faces): the NPC Guard in a location with its script, talked to by
+// NPC dialogue and character faces: the NPC Guard in a location with its script, talked to by
 // mouse and keys through the GameMaster prefab's DialogueManager, its questions, quit button and the Blackbar.
 using System;
 using System.Collections.Generic;
@@ -98,7 +98,7 @@ NPC Guard
 ";
 
     [Fact]
-    public void J27_TalkAskAndRememberUsedQuestions()
+    public void TalkAskAndRememberUsedQuestions()
     {
         Game.Reset(Game.Data("Characters"));
         NPC guard = Room(Talk);
@@ -151,7 +151,7 @@ NPC Guard
 ";
 
     [Fact]
-    public void J28_FaceShowsEmotionsBlinksAndMovesWithSpeech()
+    public void FaceShowsEmotionsBlinksAndMovesWithSpeech()
     {
         Game.Reset(Game.Data("Characters"));
         NPC guard = Room(Moods, true);
@@ -194,7 +194,7 @@ NPC Guard
     }
 
     [Fact]
-    public void J27_DialogueStopsWithoutQuestionsUnlessForced()
+    public void DialogueStopsWithoutQuestionsUnlessForced()
     {
         Game.Reset(Game.Data("Characters"));
         NPC guard = Room(@"
@@ -241,7 +241,7 @@ NPC Guard
     }
 
     [Fact]
-    public void J27_ResponsesAnsweredFromAStateAndQuit()
+    public void ResponsesAnsweredFromAStateAndQuit()
     {
         Game.Reset(Game.Data("Characters"));
         Room(@"
@@ -283,7 +283,7 @@ NPC Guard
     }
 
     [Fact]
-    public void J27_ClicksOnTheDialogueSkipPokeAndUseItems()
+    public void ClicksOnTheDialogueSkipPokeAndUseItems()
     {
         Game.Reset(Game.Data("Characters"));
         Room(@"
@@ -322,7 +322,7 @@ Object Lever
     }
 
     [Fact]
-    public void J27_IdleAndActiveModels()
+    public void IdleAndActiveModels()
     {
         Game.Reset(Game.Data("Characters"));
         NPC guard = Room(@"
@@ -357,7 +357,7 @@ Object Lever
     }
 
     [Fact]
-    public void J28_EmotionRules()
+    public void EmotionRules()
     {
         Game.Reset(Game.Data("Characters"));
         NPC guard = Room(@"

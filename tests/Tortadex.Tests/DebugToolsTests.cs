@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 using static Builders;
 
-// J41 in-game debug menu (IngameDebug on the GameMaster prefab), J42 low-FPS detail switch (DetailSwitcher).
+// The in-game debug menu (IngameDebug on the GameMaster prefab) and the low-FPS detail switch (DetailSwitcher).
 // Data: Data/Debug/Resources (Settings: items Key/Coin, trigger Dark, clues Ticket (Prologue)/Glove (Chapter1);
 // DBGData/DBGSave0 jumps to 001_Platform, DBGSave2 lacks CurrentScene, DBGSave1 is missing).
 public class DebugToolsTests

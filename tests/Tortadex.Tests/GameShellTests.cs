@@ -1,4 +1,4 @@
-// The game shell (J1-J7): start, profiles, main menu, options, pause, save/continue, end of game,
+// The game shell: start, profiles, main menu, options, pause, save/continue, end of game,
 // driven from the host's Splash and MainMenu levels through the game's own input path.
 using System;
 using System.IO;
@@ -65,7 +65,7 @@ Object Lamp
     static void AutoSave() { for (int i = 0; i < 61; i++) Engine.Step(1f); }
 
     [Fact]
-    public void J1_StartBootsToMainMenuWithTheLastProfile()
+    public void StartBootsToMainMenuWithTheLastProfile()
     {
         Boot();
         Assert.Equal("MainMenu", Application.loadedLevelName);
@@ -89,7 +89,7 @@ Object Lamp
     }
 
     [Fact]
-    public void J1_ProfileScanSkipsBadSavesAndFallsBackToTheFirstProfile()
+    public void ProfileScanSkipsBadSavesAndFallsBackToTheFirstProfile()
     {
         Boot(null,
             "save_bad.xml", "not xml <",
@@ -108,7 +108,7 @@ Object Lamp
     }
 
     [Fact]
-    public void J2_ProfilesAreCreatedSelectedAndDeletedEachWithItsSave()
+    public void ProfilesAreCreatedSelectedAndDeletedEachWithItsSave()
     {
         Boot();
         Game.Click("PlayerWelcomeButton");
@@ -140,7 +140,7 @@ Object Lamp
     }
 
     [Fact]
-    public void J2_NameEditAndSelectorRules()
+    public void NameEditAndSelectorRules()
     {
         Boot();
         Game.Click("PlayerWelcomeButton");
@@ -179,7 +179,7 @@ Object Lamp
     }
 
     [Fact]
-    public void J3_PlayAsksDifficultyThenIntroBarAndVideoThenStartsTheGame()
+    public void PlayAsksDifficultyThenIntroBarAndVideoThenStartsTheGame()
     {
         Boot(Game.Data("GameShell"));
         Game.Click("PlayButton");
@@ -198,7 +198,7 @@ Object Lamp
     }
 
     [Fact]
-    public void J3_MainMenuButtons()
+    public void MainMenuButtons()
     {
         Boot();
         Game.Click("PlayButton");
@@ -232,7 +232,7 @@ Object Lamp
     }
 
     [Fact]
-    public void J3_PlayWithASaveContinuesOrRefuses()
+    public void PlayWithASaveContinuesOrRefuses()
     {
         Boot(null, "save_Amanda.xml", "<OTHER />");        // a corrupted save: error, then a new game
         Game.Click("PlayButton");
@@ -248,7 +248,7 @@ Object Lamp
     }
 
     [Fact]
-    public void J4_OptionsChangeSettingsSaveThemAndReadThemBack()
+    public void OptionsChangeSettingsSaveThemAndReadThemBack()
     {
         Boot();
         Game.Click("OptionsButton");
@@ -288,7 +288,7 @@ Object Lamp
     }
 
     [Fact]
-    public void J4_SliderAndDifficultyButtonRules()
+    public void SliderAndDifficultyButtonRules()
     {
         Boot();
         Game.Click("OptionsButton");
@@ -306,7 +306,7 @@ Object Lamp
     }
 
     [Fact]
-    public void J5_EscapeInALocationPausesAndThePauseMenuWorks()
+    public void EscapeInALocationPausesAndThePauseMenuWorks()
     {
         Boot();
         Game.Click("PlayButton");
@@ -355,7 +355,7 @@ Object Lamp
     }
 
     [Fact]
-    public void J6_AutosaveHoldsTheGameAndContinueRestoresIt()
+    public void AutosaveHoldsTheGameAndContinueRestoresIt()
     {
         Boot(Game.Data("GameShell"));
         GameMaster.LoadScene("Office");
@@ -392,7 +392,7 @@ Object Lamp
     }
 
     [Fact]
-    public void J6_MenuSavesKeepTheSceneAndProfilesDontShareProgress()
+    public void MenuSavesKeepTheSceneAndProfilesDontShareProgress()
     {
         Boot(Game.Data("GameShell"), "save_Amanda.xml", SaveXml("Amanda", "Amanda", "<CurrentScene>SCENEOffice</CurrentScene><Inventory><Item><ID>key</ID><Count>1</Count></Item></Inventory>"));
         AutoSave();                                              // in the menu: the saved game stays
@@ -409,7 +409,7 @@ Object Lamp
     }
 
     [Fact]
-    public void J7_FinishDemoShowsTheEndThenQuits()
+    public void FinishDemoShowsTheEndThenQuits()
     {
         Boot(Game.Data("GameShell"));
         Engine.RegisterLevel("End", Levels.Location("End", "Object Door\n\tOnClick\n\t\tFinishDemo\n", Office_));

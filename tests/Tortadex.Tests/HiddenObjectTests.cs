@@ -1,4 +1,4 @@
-// J29: hidden-object scenes. The HO level (a ScreenMaster holding an HOScreen, its HOIcons and HOItems) is built
+// Hidden-object scenes. The HO level (a ScreenMaster holding an HOScreen, its HOIcons and HOItems) is built
 // here as the scene would hold it; the HOHUD prefab it loads is the host's.
 using System;
 using System.Collections.Generic;
@@ -101,7 +101,7 @@ public class HiddenObjectTests
         Game.Frames(2);
     }
 
-    // ---- J29 --------------------------------------------------------------------------------------------------
+    // ---- play -------------------------------------------------------------------------------------------------
 
     [Fact]
     public void TakingEveryItemFillsAndEmptiesTheSlotsAndFinishes()

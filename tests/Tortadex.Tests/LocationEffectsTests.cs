@@ -1,4 +1,4 @@
-// Location play, part 2 (jobs J16-J20): messages, tutorials, object effects, camera and cursor, HUD control.
+// Location effects: messages, tutorials, object effects, camera and cursor, HUD control.
 using System;
 using UnityEngine;
 using Xunit;
@@ -20,7 +20,7 @@ public class LocationEffectsTests
     }
 
     [Fact]
-    public void J16_BlackbarShowsTextForItsVoiceOverThenTheDelayedOne()
+    public void BlackbarShowsTextForItsVoiceOverThenTheDelayedOne()
     {
         Play("Object Door\n\tOnClick\n\t\tBlackbar MSG_Voice\n\t\tDelayedBlackbar MSG_Next\n\t\tLog \"door clicked\"\n");
         Game.Click("Door");
@@ -35,7 +35,7 @@ public class LocationEffectsTests
     }
 
     [Fact]
-    public void J16_BlackbarRules_NoVoiceSkipClearRandom()
+    public void BlackbarRules_NoVoiceSkipClearRandom()
     {
         Play("Object Door\n\tOnClick\n\t\tBlackbarNoDLG MSG_Voice\n\t\tDelayedBlackbar MSG_A\n\t\tDelayedBlackbar MSG_B\n"
             + "Object Lamp\n\tOnClick\n\t\tClearBlackbar\n\t\tMessage MSG_Next\n"
@@ -61,7 +61,7 @@ public class LocationEffectsTests
     }
 
     [Fact]
-    public void J16_MessageBoxAnswersByMouseAndKeys()
+    public void MessageBoxAnswersByMouseAndKeys()
     {
         Play("Object Door\n\tOnClick\n\t\tBlackbar MSG_A\n");
         string answers = "";
@@ -85,7 +85,7 @@ public class LocationEffectsTests
     }
 
     [Fact]
-    public void J16_TextRestylesAndRewrapsToItsResizedSprite()
+    public void TextRestylesAndRewrapsToItsResizedSprite()
     {
         ScreenText text = null;
         Play(null, m => text = AddText(AddSprite("Note", m.transform, 300, 600, 100, 100).gameObject.AddComponent<ScreenText>()));
@@ -104,7 +104,7 @@ public class LocationEffectsTests
     }
 
     [Fact]
-    public void J17_StartTutorialAsksThenTutorialShowsAndClosesOnClick()
+    public void StartTutorialAsksThenTutorialShowsAndClosesOnClick()
     {
         Play("Object Door\n\tOnClick\n\t\tStartTutorial TUT_Start\n\t\tTutorial TUT_A Door\n");
         Game.Click("Door");
@@ -123,7 +123,7 @@ public class LocationEffectsTests
     }
 
     [Fact]
-    public void J17_TutorialRules_CancelForcedQueueSkip()
+    public void TutorialRules_CancelForcedQueueSkip()
     {
         Play("Object Door\n\tOnClick\n\t\tStartTutorial TUT_Start\n\t\tTutorial TUT_A\n\t\tTutorialForced TUT_B\n\t\tDelayedTutorialForced TUT_A\n"
             + "Object Lamp\n\tOnClick\n\t\tDelayedTutorial TUT_B\n", m => AddSpriteObject<ScreenObject>("Lamp", m.transform, 400, 700, 200, 300, true));
@@ -164,7 +164,7 @@ public class LocationEffectsTests
     static Sprite SpriteNamed(string name) { return GameObject.Find(name).GetComponent<Sprite>(); }
 
     [Fact]
-    public void J18_ScriptHidesFadesAnimatesAndShowsObjects()
+    public void ScriptHidesFadesAnimatesAndShowsObjects()
     {
         ScreenObject lamp = null; AnimatedSprite spin = null;
         Play("Object Door\n\tOnClick\n\t\tDisable Lamp\n\t\tHideSprite Glow\n\t\tWaitFadeAlpha Shade 0.5 0.5\n\t\tWaitAnimation Spinner\n\t\tEnable Lamp\n\t\tShowSprite Glow\n", m =>
@@ -198,7 +198,7 @@ public class LocationEffectsTests
     }
 
     [Fact]
-    public void J18_EffectRules_RepeatsNoFadeAndWaits()
+    public void EffectRules_RepeatsNoFadeAndWaits()
     {
         ScreenObject lamp = null; Animation chest = null;
         Play("Object Door\n\tOnClick\n\t\tHideSprite Glow\n\t\tWaitFadeAlpha Shade 0 0.3\n"
@@ -244,7 +244,7 @@ public class LocationEffectsTests
     static void MouseAt(float x, float y) { Engine.SetMousePosition(new Vector3(x, y, 0)); }
 
     [Fact]
-    public void J18_HoverColorizerSparkleAndStreamedFrames()
+    public void HoverColorizerSparkleAndStreamedFrames()
     {
         MouseHoverObject hover = null; AnimatedSprite hoverAni = null; SpriteColorizer tint = null; StreamedSprite fire = null, smoke = null;
         Play("Object Door\n\tOnClick\n\t\tAnimation Fire\n\t\tAnimation Smoke\n", m =>
@@ -325,7 +325,7 @@ public class LocationEffectsTests
     static bool CursorShown(string type) { return MouseCursor.Instance.transform.Find(type).gameObject.activeSelf; }
 
     [Fact]
-    public void J19_CameraFollowsItsPathAndEachObjectShowsItsCursor()
+    public void CameraFollowsItsPathAndEachObjectShowsItsCursor()
     {
         CameraAni path = null;
         Play("Object Door\n\tOnClick\n\t\tSceneCamera CamPath\n\t\tSetMouseCursor Bell Look\n\t\tSetCursorText Bell NAME_Door\n\t\tPickItem Key\n"
@@ -372,7 +372,7 @@ public class LocationEffectsTests
     }
 
     [Fact]
-    public void J19_CursorRules_FallbackPressBadNamesBlockedAndSystemCursor()
+    public void CursorRules_FallbackPressBadNamesBlockedAndSystemCursor()
     {
         ScreenObject door = null;
         Play("Object Door\n\tOnClick\n\t\tSetCursorStyle Bell Up\n\t\tSetCursorText Bell NOPE\n\t\tWaitSeconds 1\n"
@@ -409,7 +409,7 @@ public class LocationEffectsTests
     }
 
     [Fact]
-    public void J20_ScriptHidesAndShowsTheHudAndItsParts()
+    public void ScriptHidesAndShowsTheHudAndItsParts()
     {
         Play("Object Door\n\tOnClick\n\t\tPickItemQuiet Key\n\t\tShowDetectiveCase\n\t\tPlayJournal\n\t\tHideZoomFrame\n"
             + "Object Bell\n\tOnMouseEnter\n\t\tEmptyHand\n\t\tShowZoomFrame\n\t\tHideHud\n\tOnClick\n\t\tShowHud\n", m =>
@@ -440,7 +440,7 @@ public class LocationEffectsTests
     }
 
     [Fact]
-    public void J20_HudSlidesAwayUnlessLockedAndItsButtonsAct()
+    public void HudSlidesAwayUnlessLockedAndItsButtonsAct()
     {
         Play(null);
         Transform bar = GameMaster.Instance.AdventureHUD.HUDHolder.transform;

@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 using static Builders;
 
-// Location play, part 1 (J10-J15): point and click, walking, picking, the inventory bar, item scenes, zooms.
+// Location play: point and click, walking, picking, the inventory bar, item scenes, zooms.
 // Levels are built as their scenes hold them; the items, clue and texts come from Data/Location/Resources.
 public class LocationPlayTests
 {
@@ -38,7 +38,7 @@ public class LocationPlayTests
     }
 
     [Fact]
-    public void J10_ObjectUnderMouseGetsEventsCursorAndName()
+    public void ObjectUnderMouseGetsEventsCursorAndName()
     {
         Reset();
         Loc("LocA", "Object Door\n\tOnMouseEnter\n\t\tLog enter\n\tOnMouseExit\n\t\tLog exit\n\tOnMouseDown\n\t\tLog down\n\tOnMouseUp\n\t\tLog up\n\tOnClick\n\t\tLog click\n", s =>
@@ -64,7 +64,7 @@ public class LocationPlayTests
     }
 
     [Fact]
-    public void J10_InputIsBlockedAfterLoadWhileAnEventWaitsAndWhileAZoomOpens()
+    public void InputIsBlockedAfterLoadWhileAnEventWaitsAndWhileAZoomOpens()
     {
         Reset();
         Game.Location("LocA", ZoomScript + "Object Door\n\tOnClick\n\t\tLog click\n\t\tWaitSeconds 1\n\t\tLog done\n", s =>
@@ -95,7 +95,7 @@ public class LocationPlayTests
     }
 
     [Fact]
-    public void J11_TransitionFadesSavesLoadsNextLevelAndRemembersPrevious()
+    public void TransitionFadesSavesLoadsNextLevelAndRemembersPrevious()
     {
         Reset();
         Engine.RegisterLevel("LocB", Levels.Location("LocB", "Object Sign\n\tOnClick\n\t\tReturnToPrevious\n", s =>
@@ -126,7 +126,7 @@ public class LocationPlayTests
     }
 
     [Fact]
-    public void J11_TransitionCommandAndPreviousTransition()
+    public void TransitionCommandAndPreviousTransition()
     {
         Reset();
         Engine.RegisterLevel("LocB", Levels.Location("LocB", null, s =>
@@ -153,7 +153,7 @@ public class LocationPlayTests
     }
 
     [Fact]
-    public void J12_PickableItemGoesToInventoryIconFliesToItsSlot()
+    public void PickableItemGoesToInventoryIconFliesToItsSlot()
     {
         Reset();
         Loc("LocA", null, s =>
@@ -180,7 +180,7 @@ public class LocationPlayTests
     }
 
     [Fact]
-    public void J12_StacksLimitsCluesCollectiblesAndRemoval()
+    public void StacksLimitsCluesCollectiblesAndRemoval()
     {
         Reset();
         Loc("LocA", "Object Box\n\tOnClick\n\t\tPickItem coin 5\n\t\tRemoveItem coin 4\n\t\tPickItem key\n\t\tPickItem key\n\t\tPickItem bogus\nObject Purse\n\tOnClick\n\t\tPickItemQuiet coin 4\n", s =>
@@ -214,7 +214,7 @@ public class LocationPlayTests
     }
 
     [Fact]
-    public void J13_InventoryBarPagesHoldsAndUsesItems()
+    public void InventoryBarPagesHoldsAndUsesItems()
     {
         Reset();
         Loc("LocA", "Object Box\n\tOnClick\n\t\tPickItem coin 21\n\t\tPickItem key\nObject Chest\n\tOnItemUse\n\t\tkey\n\t\t\tLog opened\n", s =>
@@ -259,7 +259,7 @@ public class LocationPlayTests
     }
 
     [Fact]
-    public void J13_HeldItemSwitchesDefaultBranchAndDropPaths()
+    public void HeldItemSwitchesDefaultBranchAndDropPaths()
     {
         Reset();
         Loc("LocA", "Object Box\n\tOnClick\n\t\tPickItem key\n\t\tPickItem coin\nObject Chest\n\tOnItemUse\n\t\tkey\n\t\t\tLog opened\n\t\tdefault\n\t\t\tLog nope\n", s =>
@@ -313,7 +313,7 @@ public class LocationPlayTests
     }
 
     [Fact]
-    public void J14_ItemSceneOpensOnZoomLayerSavesAndCloses()
+    public void ItemSceneOpensOnZoomLayerSavesAndCloses()
     {
         Reset();
         LetterWithScene();
@@ -347,7 +347,7 @@ public class LocationPlayTests
     }
 
     [Fact]
-    public void J14_ItemSceneLeftByATransitionKeepsItsProgress()
+    public void ItemSceneLeftByATransitionKeepsItsProgress()
     {
         Reset();
         LetterWithScene();
@@ -378,7 +378,7 @@ public class LocationPlayTests
     }
 
     [Fact]
-    public void J15_ZoomTriggerOpensCloseUpWithFrameCloserClosesIt()
+    public void ZoomTriggerOpensCloseUpWithFrameCloserClosesIt()
     {
         Reset();
         ZoomView zoom = null;
@@ -402,7 +402,7 @@ public class LocationPlayTests
     }
 
     [Fact]
-    public void J15_ZoomCommandsDelayedCloseButtonAndFramelessZoom()
+    public void ZoomCommandsDelayedCloseButtonAndFramelessZoom()
     {
         Reset();
         ZoomView desk = null, shelf = null;
@@ -448,7 +448,7 @@ public class LocationPlayTests
     }
 
     [Fact]
-    public void J15_EscapeClosesTheZoomOfAnHOScreen()
+    public void EscapeClosesTheZoomOfAnHOScreen()
     {
         Reset();
         ZoomView zoom = null;

@@ -1,4 +1,4 @@
-// Sound, music and video (J38, J39): script commands run by a location's script on clicks, the screen's
+// Sound, music and video: script commands run by a location's script on clicks, the screen's
 // music on load, SoundManager/MusicManager/FSMoviePlayer keeping time in the stand-in's AudioSource and
 // MovieTexture. Data/Media: Sounds/Objects Door 0.5 s, Bell 0.25 s, Hum and Wind 1 s; Sounds/Music Theme,
 // Other 2 s; Sounds/Animations/Clip_audio 1.5 s; Sounds/Voiceover/SUB_One 0.3 s;
@@ -48,7 +48,7 @@ public class MediaTests
     static string Playing(AudioSource s) { return s.isPlaying ? s.clip.name : "-"; }
 
     [Fact]
-    public void J38_ScreenMusicAndScriptSoundsPlayAtTheSettingsVolumes()
+    public void ScreenMusicAndScriptSoundsPlayAtTheSettingsVolumes()
     {
         Play("PlaySound Door|PlayLoopedSound Hum|PlayAmbient Wind|PlayMusic Other");
         Assert.Equal("Theme", Playing(Music)); // the screen's Music, played on load
@@ -66,7 +66,7 @@ public class MediaTests
     }
 
     [Fact]
-    public void J38_StopPauseResumeFadeBatchAndMissingSounds()
+    public void StopPauseResumeFadeBatchAndMissingSounds()
     {
         Play("PlayLoopedSound Hum|PlayAmbient Wind|PlaySound Door",
              "StopSound Hum|StopAmbient|PauseMusic|FadeInMusic 0.5 1",
@@ -106,7 +106,7 @@ public class MediaTests
     }
 
     [Fact]
-    public void J38_SceneChangeStopsLoopsKeepsAmbientAndPlaysTheNewScreensMusic()
+    public void SceneChangeStopsLoopsKeepsAmbientAndPlaysTheNewScreensMusic()
     {
         Play("PlayLoopedSound Hum|PlayAmbient Wind|Transition Loc2");
         Engine.RegisterLevel("Loc2", Levels.Location("Loc2", null, s => s.Music = Clip("Music/Other")));
@@ -120,7 +120,7 @@ public class MediaTests
     }
 
     [Fact]
-    public void J38_VoiceOverSourceAndFadeInMusicAsFirstCallsCreateTheirManagers()
+    public void VoiceOverSourceAndFadeInMusicAsFirstCallsCreateTheirManagers()
     {
         Game.Reset(Game.Data("Media"));
         AudioSource voice = SoundManager.VoiceOverSource;
@@ -138,7 +138,7 @@ public class MediaTests
     static AudioSource VideoAudio { get { return FSMoviePlayer.Instance.GetComponent<AudioSource>(); } }
 
     [Fact]
-    public void J39_PlayVideoWaitsForTheMovieWithItsAudioAndSubtitles()
+    public void PlayVideoWaitsForTheMovieWithItsAudioAndSubtitles()
     {
         Play("SetVideoVolume 0.5|PlayVideo Clip Clip_audio|Log \"after video\"");
         GameSettings.SoundsVolume = 0.5f;
@@ -165,7 +165,7 @@ public class MediaTests
     }
 
     [Fact]
-    public void J39_SkipVolumeStackOwnAudioTrackAndMissingFiles()
+    public void SkipVolumeStackOwnAudioTrackAndMissingFiles()
     {
         Play("PlaySkippableVideo Clip null|Log \"skipped\"",
              "SetVideoVolume 0.3|PushVideoVolume|SetVideoVolume 0.8|PopVideoVolume|PlayVideo Clip Nope|Log \"own audio\"",

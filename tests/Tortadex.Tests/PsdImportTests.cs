@@ -8,7 +8,7 @@ using StbImageSharp;
 using UnityEngine;
 using Xunit;
 
-// J40: PSD import (PSDFile) to PNGs, a TextureAtlas of AtlasSheets and a 2D scene of Sprites under a ScreenMaster.
+// PSD import (PSDFile) to PNGs, a TextureAtlas of AtlasSheets and a 2D scene of Sprites under a ScreenMaster.
 // The .psd files are built by the small writer at the end (L, Psd): layers are given top first, as in Photoshop's panel.
 public class PsdImportTests : IDisposable
 {

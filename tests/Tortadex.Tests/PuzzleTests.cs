@@ -1,4 +1,4 @@
-// J30-J37: puzzles. Each puzzle is built as its location scene holds it (the PuzzleBase with its pieces under a
+// Puzzles. Each puzzle is built as its location scene holds it (the PuzzleBase with its pieces under a
 // ScreenMaster whose script logs the puzzle events), played by mouse through the stand-in's input, and checked on
 // the state the game computed, the events its script logged and the sounds SoundManager reported.
 using System;

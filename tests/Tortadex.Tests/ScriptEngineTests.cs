@@ -1,4 +1,4 @@
-// J8 (compile a location script) and J9 (run its events): scripts compiled by ScreenMaster.Start onto a
+// Compiling a location script and running its events: scripts compiled by ScreenMaster.Start onto a
 // level's objects, events fired by clicks through the GameMaster, run by the VM frame by frame.
 using System;
 using System.Linq;

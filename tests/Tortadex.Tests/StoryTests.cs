@@ -7,7 +7,7 @@ using UnityEngine;
 using Xunit;
 using static Builders;
 
-// J21-J26 story systems: tasks, diary, clues and the clue board, hints, chapters, map.
+// Story systems: tasks, diary, clues and the clue board, hints, chapters, map.
 // Data: Data/Story/Resources (Settings/Project.json, Texts.txt, HintData.txt; Sounds/GUI/Fanfare.wav).
 public class StoryTests
 {
