@@ -189,7 +189,7 @@ namespace PSDImport
 			_width = reader.ReadInt32();
 
 			Int16 bitsPerChannel = reader.ReadInt16();
-			if (bitsPerChannel != 8) // Our implementation does not support 16 bits per channel
+			if (bitsPerChannel != BitDepth) // Our implementation does not support 16 bits per channel
 			{
 				Debug.LogError("Unsupported bit depth of " + bitsPerChannel);
 				return false;
