@@ -188,7 +188,7 @@ public class PuzzleAssemblerPiece : ScreenObject
         {
             if (this._puzzleMaster == null)
             {
-                this._puzzleMaster = (PuzzleAssembler)GameObject.FindObjectOfType(typeof(PuzzleAssembler)) as PuzzleAssembler;
+                this._puzzleMaster = GameObject.FindObjectOfType(typeof(PuzzleAssembler)) as PuzzleAssembler;
 
                 if (this._puzzleMaster == null && !noMasterReported)
                 {
