@@ -97,8 +97,7 @@ public class PuzzleBase : ScreenObject {
             OnLoadPuzzle(puzzleNode);
         }
 
-        float st = objectNode.FindFloatValue("SkipTimer", 0);
-        GameMaster.Instance.SkipTimer = st;
+        GameMaster.Instance.SkipTimer = objectNode.FindFloatValue("SkipTimer", 0);
     }
 
     protected virtual void OnLoadPuzzle(XMLNode node) {

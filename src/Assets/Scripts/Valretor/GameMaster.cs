@@ -1358,8 +1358,7 @@ public class GameMaster : MonoBehaviour
     /// <param name="id">ID of the diary entry</param>
     public static bool HasDiaryEntry(string id)
     {
-        bool res = Instance.Diary.HasEntry(id);
-        return res;
+        return Instance.Diary.HasEntry(id);
     }
 
     /// <summary>

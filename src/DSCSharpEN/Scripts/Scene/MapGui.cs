@@ -50,8 +50,7 @@ public class MapGui : ScreenObject
     protected bool IsBlockUnlocked(int idx)
     {
         MapLocationBlock loc = AllBlocks[idx];
-        bool ret = loc.IsAvailable;
-        return ret;
+        return loc.IsAvailable;
     }
 
     protected void SetupLocationBlock(MapLocationBlock block)

@@ -121,8 +121,7 @@ public class MapLocation : ScreenObject
             }
             if (cachedName == null)
             {
-                var nid = DefaultNameID;
-                cachedName = TextBase.GetRawText(nid);
+                cachedName = TextBase.GetRawText(DefaultNameID);
                 if (string.IsNullOrEmpty(cachedName))
                 {
                     Debug.LogWarning("Missing text for transition " + FullName, this);
