@@ -256,8 +256,8 @@ public class HOScreen : ScreenObject
             float CenterX = 0.5f * (ScreenWidth - OriginalScreenWidth);
             transform.position = new Vector3(CenterX, 0, 0);
         }
-        UnityEngine.Object maskable = Resources.Load("HOHUD");
-        GameObject HOGUI = Instantiate(maskable) as GameObject;
+        UnityEngine.Object hudPrefab = Resources.Load("HOHUD");
+        GameObject HOGUI = Instantiate(hudPrefab) as GameObject;
         HUD = HOGUI.GetComponent<HOHud>();
         HUD.LeftFrame.gameObject.SetActive(!NoToolkit);
         AllIcons = new Dictionary<string, HOIcon>();
