@@ -43,7 +43,7 @@ namespace GameCommands
                     helpID = words[2];
                     break;
             }
-            Target = (PuzzleBase)cc.FindSceneObject<PuzzleBase>(words[1]);
+            Target = cc.FindSceneObject<PuzzleBase>(words[1]);
             if(Target == null)
             {
                 Debug.LogError("Couldn't find target for puzzle control " + words[1]);
