@@ -36,9 +36,9 @@ namespace GameCommands
 				}
 				else if(s.IsArea || DisableFade || this.NoFade)
 				{
-					AlphaFader fffdr = s.GetFader();
-					fffdr.Stop();
-					fffdr.CurrentAlpha = 1; // before hiding: a fader left with HideOnZero shows the sprite on this
+					AlphaFader fader = s.GetFader();
+					fader.Stop();
+					fader.CurrentAlpha = 1; // before hiding: a fader left with HideOnZero shows the sprite on this
 					s.Hidden = !Value;
 				}
 				else
