@@ -65,12 +65,12 @@ namespace GameCommands
                 // is used.
                 if (RandomMessages != null)
                 {
-                    string tmppid = RandomMessages[UnityEngine.Random.Range(0, RandomMessages.Length)];
-                    string msg = TextBase.GetText(tmppid);
+                    string randomID = RandomMessages[UnityEngine.Random.Range(0, RandomMessages.Length)];
+                    string msg = TextBase.GetText(randomID);
                     if (delayed)
-                        GameMaster.ShowDelayedBlackBar(msg, tmppid);
+                        GameMaster.ShowDelayedBlackBar(msg, randomID);
                     else
-                        GameMaster.ShowBlackBar(msg, tmppid);
+                        GameMaster.ShowBlackBar(msg, randomID);
                 }
                 else
                 {
