@@ -474,12 +474,12 @@ namespace GameCommands
                     throw new Exception("Compiler error: wrong param count, " + command + " requires " + cCD.RequiredParamCount);
             }
             
-            BoolGameCondition the;
-            the = (BoolGameCondition)Activator.CreateInstance(cCD.ClassType);
-            the.Compile(this, words);
+            BoolGameCondition condition;
+            condition = (BoolGameCondition)Activator.CreateInstance(cCD.ClassType);
+            condition.Compile(this, words);
             if(not)
-                return new NotCondition(the);
-            return the;
+                return new NotCondition(condition);
+            return condition;
             
         }
 
