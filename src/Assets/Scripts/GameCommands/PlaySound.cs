@@ -29,8 +29,8 @@ namespace GameCommands
         AudioClip[] soundBatch; 
         
         SoundType type;
-        float timer1;
-        float timer2;
+        float zeroVolumeLength;
+        float fadeInLength;
         public override bool Execute()
         {
 	 		switch(type)
@@ -66,7 +66,7 @@ namespace GameCommands
                     MusicManager.Paused = false;
 					break;
                case SoundType.MusicFadeIn:
-                    MusicManager.FadeIn(this.timer1, this.timer2);
+                    MusicManager.FadeIn(this.zeroVolumeLength, this.fadeInLength);
 					break;
                case SoundType.MusicStop:
                     MusicManager.StopMusic();
@@ -113,9 +113,9 @@ namespace GameCommands
 					return;
 				case "FadeInMusic":
 					this.type = SoundType.MusicFadeIn;
-                    if(!float.TryParse(words[1], out this.timer1))
+                    if(!float.TryParse(words[1], out this.zeroVolumeLength))
                         Debug.LogError("Can't parse " + words[1] + " as float - line " + cc.currentLineIndex);
-                    if(!float.TryParse(words[2], out this.timer2))
+                    if(!float.TryParse(words[2], out this.fadeInLength))
                         Debug.LogError("Can't parse " + words[2] + " as float - line " + cc.currentLineIndex);
 					return;
 				case "PlaySoundBatch":
