@@ -21,7 +21,7 @@ namespace GameCommands
         VideoControlEnum commandType;
         
         public string VideoFile, AudioFile;
-        public float TimeValue;
+        public float Volume;
         
         public override bool IsExecuting
         {
@@ -57,8 +57,8 @@ namespace GameCommands
                         VolumeControl.Push(FSMoviePlayer.AudioTrackVolume);
                         return true;
                     case VideoControlEnum.SetVolume:
-                        Debug.Log("setting audio " + this.TimeValue);
-                        FSMoviePlayer.AudioTrackVolume = this.TimeValue;
+                        Debug.Log("setting audio " + this.Volume);
+                        FSMoviePlayer.AudioTrackVolume = this.Volume;
                         return true;   
                 }
             }
@@ -88,10 +88,10 @@ namespace GameCommands
                     break;
                 case "SetVideoVolume":
                     this.commandType = VideoControlEnum.SetVolume;
-                    if(!float.TryParse(words[1], out this.TimeValue))
+                    if(!float.TryParse(words[1], out this.Volume))
                         Debug.LogError("Can't parse " + words[1] + " as float - line " + cc.currentLineIndex);
-					if(this.TimeValue < 0 || this.TimeValue > 1)
-						Debug.LogError("Wrong alpha value " + this.TimeValue + " on line " + cc.currentLineIndex);
+					if(this.Volume < 0 || this.Volume > 1)
+						Debug.LogError("Wrong alpha value " + this.Volume + " on line " + cc.currentLineIndex);
                     break;
                 case "PushVideoVolume":
                     this.commandType = VideoControlEnum.PushVolume;
