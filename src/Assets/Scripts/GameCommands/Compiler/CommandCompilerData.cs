@@ -16,10 +16,10 @@ namespace GameCommands
             this.RequiredParamCount = -1;
         }
         
-        public CommandCompilerData(string name, int commandCount)
+        public CommandCompilerData(string name, int paramCount)
         {
             this.Name = name;
-            this.RequiredParamCount = commandCount;
+            this.RequiredParamCount = paramCount;
         }
     }
 }
