@@ -74,8 +74,7 @@ namespace GameCommands
 			{
                 if (!string.IsNullOrEmpty(Argument))
                 {
-                    string evaledArg = VM.Instance.EvaluateToString(Argument);
-                    Switch.Argument = evaledArg;                    
+                    Switch.Argument = VM.Instance.EvaluateToString(Argument);
                 }
 				Current = Switch.Evaluate();
             }
@@ -104,8 +103,7 @@ namespace GameCommands
 
 		public bool ContainsCommand(Type type)
 		{
-			GameCommand com = GetCommand(type);
-			return com != null;
+			return GetCommand(type) != null;
 		}
 
 	}

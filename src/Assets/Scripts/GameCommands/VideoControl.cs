@@ -50,8 +50,7 @@ namespace GameCommands
                         playing = true;
                         return false;
                     case VideoControlEnum.PopVolume:
-                        float vol = VolumeControl.Pop();
-                        FSMoviePlayer.AudioTrackVolume = vol;
+                        FSMoviePlayer.AudioTrackVolume = VolumeControl.Pop();
                         return true;
                     case VideoControlEnum.PushVolume:
                         VolumeControl.Push(FSMoviePlayer.AudioTrackVolume);

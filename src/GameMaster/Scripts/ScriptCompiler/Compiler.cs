@@ -782,8 +782,7 @@ namespace GameCommands
                 if(!Compile(line))
                     return false;
             }
-            var result = PostCompile();
-            return result;
+            return PostCompile();
         }
     }
 }
